@@ -1,0 +1,11 @@
+using System.Drawing;
+
+namespace PrintEngine.Controls
+{
+    struct BlockText
+    {
+        internal string text;
+        internal float sizeModife;
+        internal StringAlignment positionModife;
+    }
+}

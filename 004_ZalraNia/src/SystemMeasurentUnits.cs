@@ -1,0 +1,37 @@
+using ZalraNia.Model;
+
+public enum EnumUnit
+{
+    A,
+    V,
+    m,
+    s,
+    Ω,
+    W,
+    VA,
+    Hz, /*Czestotliwosc [Hz]*/
+    var, /* [var]*/
+    lx, /*[lx]*/
+    Ом, /*[Ом]*/
+    Ωm,/*[Ωm]*/
+    c,
+    cd_m2, /*[cd/m2]*/
+    NaN
+}
+
+/// <summary>
+/// Values are powers of ten, so k = 3 means ×1000. NaN = 0 means no prefix.
+/// </summary>
+public enum EnumPrefix
+{
+    T = 12,
+    G = 9,
+    M = 6,
+    k = 3,
+    d = 2,
+    NaN = 0,
+    m = -3,
+    n = -6,
+    μ = -9,
+    p = -12
+}
