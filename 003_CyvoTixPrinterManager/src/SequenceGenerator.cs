@@ -201,9 +201,9 @@ namespace CyvoTix.PrinterManager
       stream.Write(sequence, 0, sequence.Length);
 
       String data = "FW";
-      // Both widths always get a leading "0", so 5 gives "05" but 12 gives "012".
-      data += "0" + verticalWidth.ToString();
-      data += "0" + horizontalWidth.ToString();
+      // Both widths are padded to two digits, as in LineSequence: 5 gives "05", 12 stays "12".
+      data += verticalWidth.ToString("00");
+      data += horizontalWidth.ToString("00");
       data += "V" + verticalSize.ToString();
       data += "H" + horizontalSize.ToString();
       sequence = Sequence(data);

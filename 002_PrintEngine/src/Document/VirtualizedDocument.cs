@@ -94,9 +94,9 @@ namespace PrintEngine.Document
                 objectToPrint = RequestLogo();
             }
             bool PrintingFinished = false;
-            // The first item gets a band only 100 units tall, so a first item taller than that
-            // never fits and is carried over to every page.
-            RectangleF remainArea = new RectangleF(e.MarginBounds.X, e.MarginBounds.Y, e.MarginBounds.Width, 100);
+            // The logo gets a band 100 units tall; an item carried over from the previous page
+            // gets the whole page height.
+            RectangleF remainArea = new RectangleF(e.MarginBounds.X, e.MarginBounds.Y, e.MarginBounds.Width, _lastObject != null ? e.MarginBounds.Height : 100);
             while (objectToPrint != null)
             {
                 // Each item draws at the top of the remaining area and reports whether it fitted;
@@ -119,7 +119,7 @@ namespace PrintEngine.Document
                         // The next item starts below the height just printed, for example Y 100
                         // plus 40 printed gives Y 140.
                         remainArea = new RectangleF(e.MarginBounds.X, remainArea.Y + printedSize.Height,
-                        e.MarginBounds.Width,  e.MarginBounds.Height - remainArea.Y + printedSize.Height);
+                        e.MarginBounds.Width,  e.MarginBounds.Bottom - (remainArea.Y + printedSize.Height));
                     }
                     else
                     {

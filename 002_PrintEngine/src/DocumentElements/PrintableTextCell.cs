@@ -31,6 +31,11 @@ namespace PrintEngine.DocumentElements
             _direction = PrintDirection.Horizontal;
         }
 
+        public PrintableTextCell(string Text, Color Background)
+            : this(Text, Background, Color.Black)
+        {
+        }
+
 
 
         /// <summary>
