@@ -11,7 +11,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using PATDataLink.CommunicationHandlers;
-using PAT815.Settings;
 
 namespace PAT815.ApplicationData
 {

@@ -883,7 +883,7 @@ namespace PAT815.ApplicationData
             {
                 SQLiteCommand comand = new SQLiteCommand();
                 comand.Connection = connection;
-                comand.CommandText = "UPDATE `TestSetting` SET `TES_Setting` =@TES_Setting WHERE `TES_Name`='VisualInspection';";
+                comand.CommandText = "UPDATE `TestSetting` SET `TES_Setting` =@TES_Setting WHERE `TES_Name`='VisualInspection' COLLATE NOCASE;";
                 comand.Parameters.Add("@TES_Setting", DbType.String).Value = ApplicationSettingClass.SerializeDefaulSettng(test.setting);
                 int n = comand.ExecuteNonQuery();
                 if (n == 0)

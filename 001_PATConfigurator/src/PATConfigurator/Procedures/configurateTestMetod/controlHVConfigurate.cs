@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ComponentFactory.Krypton.Toolkit;
-using ComponentFactory.Krypton.Navigator;
-using ComponentFactory.Krypton.Ribbon;
 using PATDataLink.CommunicationHandlers;
 using PATDataLink.CommunicationHandlers.ProcedureSettings.HVTestSettings;
-using PAT815.ApplicationData.PAT815_TestProcedures;
-using PAT815.ApplicationData.ApplicationSettingClass;
+using static PAT815.ApplicationData.PAT815_TestProcedures;
+using static PAT815.ApplicationData.ApplicationSettingClass;
 
 namespace PATConfigurator.Procedures.configurateTestMetod
 {

@@ -1,7 +1,7 @@
 using ComponentFactory.Krypton.Toolkit;
 using PATDataLink.CommunicationHandlers;
 using PAT815.ApplicationData;
-using PAT815.ApplicationData.ApplicationSettingClass;
+using static PAT815.ApplicationData.ApplicationSettingClass;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

@@ -1,6 +1,4 @@
-using ZalraNia.Model;
-
-public enum EnumUnit
+internal enum EnumUnit
 {
     A,
     V,
@@ -22,16 +20,16 @@ public enum EnumUnit
 /// <summary>
 /// Values are powers of ten, so k = 3 means ×1000. NaN = 0 means no prefix.
 /// </summary>
-public enum EnumPrefix
+internal enum EnumPrefix
 {
     T = 12,
     G = 9,
     M = 6,
     k = 3,
-    d = 2,
+    d = -1,
     NaN = 0,
     m = -3,
-    n = -6,
-    μ = -9,
+    n = -9,
+    μ = -6,
     p = -12
 }
