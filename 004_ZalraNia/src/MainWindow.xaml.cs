@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using ZalraNia.Helpers.Tools;
-using ZalraNia.Model.Tools;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model;
 using ZalraNia.Model.DatabaseEngine;
@@ -14,6 +13,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 using System.Threading.Tasks;
 using ZalraNia.Model.DatabaseEngine.TelbetorReaderParser;
+using SettingsProvider = ZalraNia.Model.SettingsProvider;
 
 namespace ZalraNia
 {

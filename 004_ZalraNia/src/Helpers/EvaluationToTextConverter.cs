@@ -4,7 +4,6 @@ using ZalraNia.Model;
 using ZalraNia.Model.Structure;
 using ZalraNia.Helpers.Tools;
 using System.Windows.Media;
-using ZalraNia.Helpers.ColorScheme;
 using ZalraNia.Model.SettingsProvider;
 using System.Windows;
 

@@ -4,19 +4,14 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
-using ZalraNia.Helper;
 using ZalraNia.Model.SettingsProvider;
 
-using ComponentFactory.Krypton.Toolkit;
 using System.Windows.Resources;
 using ZalraNia.Model.Structure.Settings;
 using System.ComponentModel;
 using ZalraNia.Model;
-using ZalraNia.Printing;
 using System.Windows.Threading;
 using System.Drawing.Printing;
-using ZalraNia.Model.Structure.Entity;
-using Xceed.Wpf.Toolkit;
 
 namespace ZalraNia.ViewModel
 {

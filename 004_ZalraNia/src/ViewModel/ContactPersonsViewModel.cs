@@ -5,7 +5,6 @@ using System.Windows.Input;
 using ZalraNia.Model.DatabaseEngine;
 using ZalraNia.Model.Structure.Settings;
 using ZalraNia.Model.SettingsProvider;
-using ZalraNia.Model.Helpers.Tools;
 using System.Collections.ObjectModel;
 
 namespace ZalraNia.ViewModel

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalraNia.Model.SettingsProvider;
 using ZalraNia.Properties;
-using ZalraNia.Model.Helpers.Tools;
 using ZalraNia.Model;
 using System.Windows;
 using System.Windows.Input;

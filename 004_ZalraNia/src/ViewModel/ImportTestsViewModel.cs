@@ -6,7 +6,6 @@ using ZalraNia.Model;
 using ZalraNia.Model.DatabaseEngine;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.SettingsProvider;
-using PatPlus;
 using ZalraNia.Helpers.Tools;
 using ZalraNia.View;
 using System.Collections.ObjectModel;

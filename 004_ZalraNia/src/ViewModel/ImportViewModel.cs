@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using ZalraNia.View;
-using PatPlus;
 using ZalraNia.Model.SettingsProvider;
 
 namespace ZalraNia.ViewModel

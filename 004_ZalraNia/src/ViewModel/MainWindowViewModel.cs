@@ -3,8 +3,6 @@ using System.Linq;
 using System.Printing;
 using System.Windows.Input;
 using Ionic.Zip;
-using ZalraNia.API;
-using ZalraNia.ComunicationService;
 using ZalraNia.Helpers;
 using ZalraNia.Helpers.Tools;
 using ZalraNia.Model;
@@ -15,11 +13,8 @@ using ZalraNia.Model.Structure;
 using ZalraNia.Model.Structure.Settings;
 using ZalraNia.Properties;
 using ZalraNia.View;
-using ZalraNia.ViewModel.Barcodes;
 using ZalraNia.ViewModel.Importer;
 using ZalraNia.ViewModel.Labels;
-using ZalraNia.ViewModel.Modal;
-using ZalraNia.ViewModel.Printer;
 using ZalraNia.ViewModel.Reports;
 using System.Diagnostics;
 using System.Windows;
@@ -30,7 +25,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using ZalraNia.Model.DatabaseEngine.Export;
-using ZalraNia.Model.SettingsProvider.Connection;
 
 namespace ZalraNia.ViewModel
 {
@@ -2063,6 +2057,11 @@ namespace ZalraNia.ViewModel
                 RaisePropertyChanged("OnKeyboardRequest");
             }
         }
+
+        /// <summary>
+        /// Opens 001's procedure editor (the tester configuration) as a modal form.
+        /// </summary>
+        public ICommand OnTesterConfigRequest { get; } = new RelayCommand<object>(x => new PATConfigurator.MainForm().ShowDialog());
 
         /// <summary>
         /// If options has changed update UI

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using ZalraNia.Commands.RelayCommandBase;
 using ZalraNia.Helpers.Tools;
 using ZalraNia.Model;
 using ZalraNia.Model.SettingsProvider;

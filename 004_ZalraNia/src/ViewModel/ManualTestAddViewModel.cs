@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using ZalraNia.Commands.RelayCommandBase;
 using ZalraNia.Model;
 using ZalraNia.Model.SettingsProvider;
 using ZalraNia.Model.Structure;

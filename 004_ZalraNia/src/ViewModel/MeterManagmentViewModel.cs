@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using ZalraNia.Commands.RelayCommandBase;
 using ZalraNia.Helpers;
 using ZalraNia.Model.SettingsProvider;
 using ZalraNia.Model.Structure.Settings;

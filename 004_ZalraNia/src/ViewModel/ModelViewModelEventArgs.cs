@@ -1,5 +1,4 @@
 using System;
-using ZalraNia.Commands.RelayCommandBase;
 
 namespace ZalraNia.ViewModel
 {

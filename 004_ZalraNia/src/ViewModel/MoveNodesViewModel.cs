@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using ZalraNia.Commands.RelayCommandBase;
 using ZalraNia.Model.DatabaseEngine;
 using ZalraNia.Model.Structure;
 

@@ -10,9 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.Structure.Settings;
-using ZalraNia.Helpers.DBTools;
-using ZalraNia.Helpers.Reports;
-using ZalraNia.Helpers.Reports.LocationReport;
 
 namespace ZalraNia.ViewModel
 {

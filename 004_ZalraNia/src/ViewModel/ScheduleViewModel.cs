@@ -1,4 +1,3 @@
-using ExcelLibrary.CompoundDocumentFormat;
 using ZalraNia.Helpers.Tools;
 using ZalraNia.Model;
 using ZalraNia.Model.DatabaseEngine;

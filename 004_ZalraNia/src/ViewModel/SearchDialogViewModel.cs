@@ -3,7 +3,6 @@ using ZalraNia.Model.DatabaseEngine;
 using ZalraNia.Model.DatabaseEngine.Export;
 using ZalraNia.Model.SettingsProvider;
 using ZalraNia.Model.Structure;
-using ZalraNia.Model.Structure.Sql;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

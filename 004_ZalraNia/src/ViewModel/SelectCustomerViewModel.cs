@@ -1,6 +1,5 @@
 using ZalraNia.Model.DatabaseEngine;
 using ZalraNia.Model.SettingsProvider;
-using ZalraNia.Model.SettingsProvider.Collections;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.Structure.Settings;
 using System;

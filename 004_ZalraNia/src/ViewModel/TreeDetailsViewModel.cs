@@ -5,7 +5,6 @@ using ZalraNia.Model.DatabaseEngine;
 using ZalraNia.Model.SettingsProvider;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.Structure.Settings;
-using ZalraNia.ViewModel.Scanning;
 using System;
 using System.Linq;
 using System.Collections.Generic;

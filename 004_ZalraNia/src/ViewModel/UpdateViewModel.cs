@@ -1,5 +1,4 @@
 using ZalraNia.Model.SettingsProvider;
-using ZalraNia.ViewModel.Scanning;
 using System.Diagnostics;
 using System.IO;
 using System.Windows;

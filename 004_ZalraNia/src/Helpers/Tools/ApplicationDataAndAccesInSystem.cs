@@ -47,8 +47,13 @@ namespace ZalraNia.Helpers.Tools
             }
         }
 
+        // Logger.LogError calls GetDataLocalizationPath, which calls this again: one round per thread.
+        [ThreadStatic] private static bool _settingDirectoryAttributes;
+
         internal static void SetDirectoryAttributes(string DirectoryPath)
         {
+            if (_settingDirectoryAttributes) return;
+            _settingDirectoryAttributes = true;
             try
             {
                 if (!Directory.Exists(DirectoryPath))
@@ -79,6 +84,10 @@ namespace ZalraNia.Helpers.Tools
             catch (Exception Ex)
             {
                 Logger.LogError(Ex);
+            }
+            finally
+            {
+                _settingDirectoryAttributes = false;
             }
         }
     }

@@ -6,7 +6,6 @@ using System.Linq;
 using ZalraNia.Helpers.Tools;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.Structure.Settings;
-using ZalraNia.Model.Structure.Validation;
 using System.IO;
 using System.Xml;
 using System.Globalization;
@@ -260,7 +259,7 @@ namespace ZalraNia.Model.DatabaseEngine {
                 // find it. The local variable stays null, so the test that first introduces the
                 // name gets InspectorId -1.
                 if (inspector == null && !String.IsNullOrEmpty(inspectorName)) {
-                    settingsContext.Inspectors.Add(new Inspector() { Login = inspectorName, Name = inspectorName, Type = Structure.Settings.InspectorType.TesterOnlyInspector });
+                    settingsContext.Inspectors.Add(new Inspector() { Login = inspectorName, Name = inspectorName, Type = InspectorType.TesterOnlyInspector });
                     settingsContext.SaveChanges();
                 }
 

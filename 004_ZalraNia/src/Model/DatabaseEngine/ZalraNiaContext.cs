@@ -16,6 +16,7 @@ namespace ZalraNia.Model.DatabaseEngine {
     using ZalraNia.Model.Structure;
     using ZalraNia.Model.Structure.Settings;
 
+    [DbConfigurationType(typeof(SQLiteConfiguration))]
     public class ZalraNiaContext : DbContext, IDatabaseContext {
         #region Fields
 
@@ -100,6 +101,7 @@ namespace ZalraNia.Model.DatabaseEngine {
                 System.Data.SQLite.SQLiteConnection.CreateFile(Path);
                 ApplicationDataAndAccesInSystem.SetFileAttributes(Path);
                 CreateStructure(Path);
+                Update(Path); // adds Settings, the grid tables and DbVersion to the new file
             } else if (File.Exists(Path)) {
                 Update(Path);
             } else {
@@ -156,9 +158,9 @@ namespace ZalraNia.Model.DatabaseEngine {
         }
 
         /// <summary>
-        /// Creates the full current schema in a new file. It writes no DbVersion, so the first
-        /// Update on this file sees -1 and runs every step from the start against these tables.
-        /// Errors are only logged, and the caller goes on to open the file anyway.
+        /// Creates the current schema in a new file, without Settings and the grid tables;
+        /// CreateContext runs Update on the still empty file right after, which adds them and the
+        /// DbVersion. Errors are only logged, and the caller goes on to open the file anyway.
         /// </summary>
         private static void CreateStructure(string Path) {
             try {
@@ -414,8 +416,8 @@ namespace ZalraNia.Model.DatabaseEngine {
                         SetSetting("DbVersion", "6", conn);
                         dbVersion = 6;
                     }
-                    // The grid tables are absent from CreateStructure. A new file starts without a
-                    // version and later gets them through these steps. The version advances even
+                    // The grid tables are absent from CreateStructure. A new file gets them through
+                    // these steps when CreateContext updates it. The version advances even
                     // if CREATE fails, for example because the tables already exist.
                     if (dbVersion == 6) {
                         try {

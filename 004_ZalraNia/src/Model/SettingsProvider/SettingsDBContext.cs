@@ -15,6 +15,7 @@ namespace ZalraNia.Model.SettingsProvider
 {
  
 
+    [DbConfigurationType(typeof(DatabaseEngine.SQLiteConfiguration))]
     public class SettingsDBContext : DbContext
     {
 

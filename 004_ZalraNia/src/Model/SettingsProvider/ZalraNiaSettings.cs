@@ -14,6 +14,7 @@ using System.Threading;
 using System.Windows;
 using ZalraNia.Helpers.Tools;
 using ZalraNia.Model.DatabaseEngine;
+using ZalraNia.Model.DatabaseEngine.TelbetorReaderParser;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.Structure.Settings;
 
@@ -971,9 +972,9 @@ namespace ZalraNia.Model.SettingsProvider
         /// Merges the parse results of all files into one dictionary. A TestInfo key that appears
         /// in two files makes Add throw.
         /// </summary>
-        public static Dictionary<TelbetorReaderParser.TestInfo, List<Test>> ImportVal6File(List<string> FilesToImport, Inspector CurrentInspector)
+        public static Dictionary<TestInfo, List<Test>> ImportVal6File(List<string> FilesToImport, Inspector CurrentInspector)
         {
-            Dictionary<TelbetorReaderParser.TestInfo, List<Test>> returnValue = new Dictionary<TelbetorReaderParser.TestInfo, List<Test>>();
+            Dictionary<TestInfo, List<Test>> returnValue = new Dictionary<TestInfo, List<Test>>();
             foreach (string file in FilesToImport)
             {
                 var result = TelbetorReaderParser.ParseFile(file, CurrentInspector);

@@ -53,7 +53,7 @@ namespace ZalraNia.View.Reports
             // The main window is placed at the top-left of the working area of the screen under
             // the cursor.
             parentWindow.WindowStartupLocation = WindowStartupLocation.Manual;
-            System.Drawing.Rectangle workingRectangle = Screen.GetWorkingArea(Cursor.Position);
+            System.Drawing.Rectangle workingRectangle = Screen.GetWorkingArea(System.Windows.Forms.Cursor.Position);
             
             parentWindow.Top = 0;
             parentWindow.Left = workingRectangle.X;
@@ -167,7 +167,7 @@ namespace ZalraNia.View.Reports
 
                 // 位置設定
                 prntCtrl.Top = 0;
-                Rectangle workingRectangle = Screen.GetWorkingArea(Cursor.Position);
+                Rectangle workingRectangle = Screen.GetWorkingArea(System.Windows.Forms.Cursor.Position);
                 // The preview sits to the right of the report panel, 8 px past its edge. Example:
                 // with a working area at X=0 that is 1920 wide and a panel 480 wide, Left = 0 +
                 // 480 + 8 = 488.
@@ -316,6 +316,11 @@ namespace ZalraNia.View.Reports
 
         private void OnClickShowPreviewIcon(object sender, RoutedEventArgs e)
         {
+            // The view model builds the document and hands it back through RequestRenderDocument.
+            if (DataContext is ReportBaseViewModel)
+            {
+                ((ReportBaseViewModel)DataContext).OnRenderRequest.Execute(null);
+            }
         }
 
         private PrinterSettings printerSettings;

@@ -147,6 +147,15 @@ namespace ZalraNia.ViewModel.Importer
             set { _availableTests = value; RaisePropertyChanged("AvailableTests"); }
         }
 
+        /// <summary>
+        /// The user's test mappings: which columns hold each test's value, limits and evaluation.
+        /// </summary>
+        private ObservableCollection<TestRowImporterViewModel> _testRows = new ObservableCollection<TestRowImporterViewModel>();
+        public ObservableCollection<TestRowImporterViewModel> TestRows
+        {
+            get { return _testRows; }
+        }
+
 
 
    

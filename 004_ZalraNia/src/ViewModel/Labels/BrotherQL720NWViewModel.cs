@@ -7,7 +7,6 @@ using System.Windows;
 using System.Printing;
 using System.IO;
 using System.Reflection;
-using ZalraNia.Presentation;
 using System.Windows.Controls;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.SettingsProvider;

@@ -14,6 +14,7 @@ using System.Windows.Media.Imaging;
 using Zen.Barcode;
 using Image = System.Drawing.Image;
 using ImageFormat = System.Drawing.Imaging.ImageFormat;
+using SettingsProvider = ZalraNia.Model.SettingsProvider;
 
 namespace ZalraNia.ViewModel.Labels
 {

@@ -4,7 +4,6 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Forms;
-using ZalraNia.Helpers.lang;
 using ZalraNia.Model;
 using ZalraNia.Model.Structure;
 using ZalraNia.View;

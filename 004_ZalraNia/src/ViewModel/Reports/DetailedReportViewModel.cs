@@ -5,12 +5,8 @@ using System.Data.Entity;
 using System.Drawing;
 using System.Linq;
 using System.Printing;
-using PrintEngine.Classes;
 using PrintEngine.Document;
 using PrintEngine.DocumentElements;
-using Telbetor_PC_Tools.Commands;
-using Telbetor_PC_Tools.Helpers.OfficeTools;
-using ZalraNia.Helpers.JsonLang;
 using ZalraNia.Helpers.Tools;
 using ZalraNia.Model;
 using ZalraNia.Model.DatabaseEngine;
@@ -18,10 +14,7 @@ using ZalraNia.Model.SettingsProvider;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.Structure.Settings;
 using ZalraNia.Properties;
-using ZalraNia.ViewModel.CilentTree;
 using System.Collections.ObjectModel;
-using Telbetor_PC_Tools.Helpers.PrintTools;
-using ZalraNia.Model.Structure.Settings.Remarks;
 namespace ZalraNia.ViewModel.Reports
 {
 	public class DetailedReportViewModel : ReportBaseViewModel

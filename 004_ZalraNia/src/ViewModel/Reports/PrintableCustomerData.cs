@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using ZalraNia.HistoryFunctions;
 using System.Collections.ObjectModel;
 using ZalraNia.Model.Structure;
 using ZalraNia.View;
 using System.Drawing;
 using PrintEngine.DocumentElements;
 using ZalraNia.Helpers.Tools;
-using ZalraNia.PresentationCore.Component;
 
 namespace ZalraNia.ViewModel.Reports
 {

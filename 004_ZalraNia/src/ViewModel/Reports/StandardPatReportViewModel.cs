@@ -7,13 +7,11 @@ using System.Windows.Documents;
 using Ionic.Zip;
 using PrintEngine.Document;
 using PrintEngine.DocumentElements;
-using ZalraNia.Helpers.Security;
 using ZalraNia.Helpers.Tools;
 using ZalraNia.Model;
 using ZalraNia.Model.SettingsProvider;
 using ZalraNia.Model.Structure;
 using ZalraNia.Model.Structure.Settings;
-using ZalraNia.View.Windows.Reports;
 using Image = System.Drawing.Image;
 
 namespace ZalraNia.ViewModel.Reports

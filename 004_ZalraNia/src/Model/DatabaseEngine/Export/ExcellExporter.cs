@@ -11,7 +11,6 @@ using Ionic.Zip;
 using ExcelLibrary.SpreadSheet;
 using ZalraNia.Model.Structure;
 using ZalraNia.Properties;
-using ZalraNia.Utils;
 
 namespace ZalraNia.Model.DatabaseEngine.Export
 {
