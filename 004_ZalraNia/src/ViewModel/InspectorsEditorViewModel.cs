@@ -78,7 +78,6 @@ namespace ZalraNia.ViewModel
                             SelectedInspector.DocumentNo = modal.Inspector.DocumentNo;
                             SelectedInspector.Email = modal.Inspector.Email;
                             SelectedInspector.Login = PatTools.Encode(modal.Login);
-                            SelectedInspector.Password = modal.Inspector.Password;
                             SelectedInspector.Surrname = modal.Inspector.Surrname;
                             SelectedInspector.Type = modal.Inspector.Type;                                                        
                         

@@ -126,10 +126,9 @@ namespace ZalraNia.ViewModel
             _emailPort = Settings.Default.MailerPort.ToString();
             _emailHost = Settings.Default.MailerHost;
             _emailLogin = Settings.Default.MailerUserName;
-            // MailerUserPassword holds whatever the EmailPassword setter wrote, which is the
-            // Encode result. So this field starts out holding the encoded text, not what the user
-            // typed.
-            _emailPassword = Settings.Default.MailerUserPassword;
+            // MailerUserPassword holds the Encode result the EmailPassword setter wrote; it is
+            // decoded here so the form shows what the user typed.
+            _emailPassword = PatTools.Decode(Settings.Default.MailerUserPassword);
             #endregion
 
             #region Resend mail command

@@ -65,7 +65,7 @@ namespace ZalraNia.ViewModel
         public bool IsUpdateInProgress
         {
             get { return _isUpdateInProgress; }
-            set { _isUpdateInProgress = value; RaisePropertyChanged("IsUpdateInProgress"); }
+            set { _isUpdateInProgress = value; RaisePropertyChanged("IsUpdateInProgress"); RaisePropertyChanged("Msg"); }
         }
 
         private double _value;
@@ -106,6 +106,7 @@ namespace ZalraNia.ViewModel
                     _notyficationHandler.IsOpen = true;
                 }
                 RaisePropertyChanged("HasFile");
+                RaisePropertyChanged("Msg");
             }
         }
 

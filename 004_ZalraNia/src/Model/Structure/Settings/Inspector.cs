@@ -103,6 +103,7 @@ namespace ZalraNia.Model.Structure.Settings
                 _name = Name,
                 _password = Password,
                 _surrname = Surrname,
+                Type = Type,
                 DocumentNo = DocumentNo
             };
         }

@@ -1,0 +1,130 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using PrintEngine.Document;
+using PrintEngine.DocumentElements;
+using Xunit;
+using ZalraNia.Model;
+using ZalraNia.Model.DatabaseEngine;
+using ZalraNia.Model.Structure;
+using ZalraNia.ViewModel.Reports;
+
+namespace ZalraNia.Tests
+{
+    /// <summary>
+    /// Each report view model builds its document as the "Show preview" button asks for it, and the
+    /// first page is drawn onto a bitmap (no printer here) by the document's own page handler.
+    /// There is no OCR: a page "holds" a value when changing that value (same length) changes the
+    /// drawn page. The PAT certificate (StandardPatReportViewModel) draws through PrintablePATpage,
+    /// which reads the WPF App class, so it can't run under Mono and is not rendered here.
+    /// </summary>
+    public class ReportRenderingTests
+    {
+        Tree device;
+        Test test;
+        TreeValue customerName;
+        ZalraNiaContext context;
+
+        public ReportRenderingTests()
+        {
+            // The view models list the languages under BaseDirectory + "Data"; the test host's base
+            // directory has no closing separator (the program's has), so that name is linked to Data/.
+            string dataLink = AppDomain.CurrentDomain.BaseDirectory + "Data";
+            if (!System.IO.Directory.Exists(dataLink))
+                System.Diagnostics.Process.Start("ln", "-s \"" + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data") + "\" \"" + dataLink + "\"").WaitForExit();
+            DataFolder.Fresh();
+            context = DataFolder.Customer("ACME");
+            customerName = new TreeValue { Parent = context.Customer, Key = "Name", Value = "ACME Ltd" };
+            context.Customer.Values.Add(customerName);
+            device = DataFolder.Node(context.Customer, TreeType.Device, "DRILL-07");
+            test = DataFolder.AddTest(device, DateTime.Today, Evaluation.PASS);
+            context.ApplyChanges();
+        }
+
+        /// <summary>The document the view model hands to the view, its first page drawn on a bitmap.</summary>
+        static Bitmap FirstPage(ReportBaseViewModel report)
+        {
+            VirtualizedDocument document = null;
+            report.RequestRenderDocument += (s, e) => document = (VirtualizedDocument)s;
+            foreach (var lang in report.AvailableLanguages)
+                lang.IsChecked = true;
+            report.OnRenderRequest.Execute(null);
+            Assert.NotNull(document);
+            // The view models read the default logo through WPF's resource stream (Mono has no WPF):
+            // the logo band gets a plain image here.
+            document.RequestLogo = () => new PrintableProportionalImage(new Bitmap(300, 60)) { MaxHeight = 100 };
+
+            Bitmap page = new Bitmap(827, 1169);
+            page.SetResolution(100, 100);
+            using (Graphics g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.White);
+                typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(document, new object[] { new PrintPageEventArgs(g, new Rectangle(50, 50, 727, 1069), new Rectangle(0, 0, 827, 1169), null) });
+            }
+            return page;
+        }
+
+        static byte[] Pixels(Bitmap page)
+        {
+            BitmapData data = page.LockBits(new Rectangle(0, 0, page.Width, page.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            byte[] bytes = new byte[data.Stride * data.Height];
+            Marshal.Copy(data.Scan0, bytes, 0, bytes.Length);
+            page.UnlockBits(data);
+            return bytes;
+        }
+
+        /// <summary>
+        /// The page carries the DEMO watermark (black at alpha 100 over white: grey 155), then each
+        /// change of the data shows on the page.
+        /// </summary>
+        static void AssertPageShows(Func<ReportBaseViewModel> report, params Action[] changes)
+        {
+            Bitmap first = FirstPage(report());
+            byte[] before = Pixels(first);
+            int watermark = Enumerable.Range(0, before.Length / 4).Count(i => before[i * 4] == 155 && before[i * 4 + 1] == 155 && before[i * 4 + 2] == 155);
+            Assert.True(watermark > 20000, "DEMO watermark pixels: " + watermark);
+            // The same data draws the same page, so a difference below comes from the change.
+            Assert.Equal(before, Pixels(FirstPage(report())));
+
+            foreach (Action change in changes)
+            {
+                change();
+                byte[] after = Pixels(FirstPage(report()));
+                Assert.NotEqual(before, after);
+                before = after;
+            }
+        }
+
+        [Fact]
+        public void OverallReportPageShowsCustomerDeviceAndEvaluation()
+        {
+            AssertPageShows(() => new GeneralReportViewModel(context.Customer, context.Customer, context),
+                () => customerName.Value = "ZORG Inc",
+                () => device.ShortName = "SAW-0042",
+                () => test.Evaluation = Evaluation.FAIL);
+        }
+
+        [Fact]
+        public void DetailedReportPageShowsCustomerDeviceAndMeasuredValue()
+        {
+            AssertPageShows(() => new DetailedReportViewModel(context.Customer, context.Customer, context) { IncludeChilds = true },
+                () => customerName.Value = "ZORG Inc",
+                () => device.ShortName = "SAW-0042",
+                () => test.ElectricalTests.Single().ElectricalResults.First().Value = "0.98");
+        }
+
+        [Fact]
+        public void SummaryReportPageShowsCustomerDeviceCycleAndFailedTestType()
+        {
+            AssertPageShows(() => new SummaryReportViewModel(context.Customer, context),
+                () => customerName.Value = "ZORG Inc",
+                () => device.Values.Single(v => v.Key == "Cycle").Value = "24",
+                () => { test.Evaluation = Evaluation.FAIL; test.ElectricalTests.Single().Evaluation = Evaluation.FAIL; });
+        }
+    }
+}
