@@ -48,6 +48,7 @@ namespace ZalraNia.ViewModel.Labels
         public LabelBaseViewModel()
             : base()
         {
+            PrintersList = new List<PrintQueue>(new LocalPrintServer().GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections }));
 
         }
 

@@ -85,21 +85,25 @@ namespace ZalraNia.ViewModel.Labels
             : base()
         {
             _node = Node;
-            foreach (PrintQueue queue in new LocalPrintServer().GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections }))
+            // The printer chosen from PrintersList brings its label settings; choosing its first
+            // paper width raises ReRenderLabel, which renders the preview.
+            PropertyChanged += (s, e) =>
             {
-                _printer = MatchPrinter(queue.Name + " " + queue.QueueDriver.Name);
+                if (e.PropertyName != "SelectedPrinter" || SelectedPrinter == null)
+                    return;
+                _printer = MatchPrinter(SelectedPrinter.Name + " " + SelectedPrinter.QueueDriver.Name);
+                HasProblem = _printer == null;
+                ErrorMessange = HasProblem ? ZalraNiaSettings.Lang.ReadValue("Dialogs", "NoSupportedPrinter") : "";
+                RaisePropertyChanged("Printer");
                 if (_printer != null)
                 {
-                    SelectedPrinter = queue;
-                    break;
+                    _printer.ReRenderLabel += (x, y) => PreRenderDocument();
+                    _printer.SelectedPaperSize = _printer.AvaiablePaperWidth[0];
                 }
-            }
+            };
+            SelectedPrinter = PrintersList.FirstOrDefault(q => MatchPrinter(q.Name + " " + q.QueueDriver.Name) != null);
             if (_printer == null)
                 throw new InvalidOperationException("No supported label printer is installed.");
-
-            // Choosing the first paper width raises ReRenderLabel, which renders the first preview.
-            _printer.ReRenderLabel += (s, e) => PreRenderDocument();
-            _printer.SelectedPaperSize = _printer.AvaiablePaperWidth[0];
         }
 
         #endregion
