@@ -1,4 +1,6 @@
+using System.Windows;
 using ZalraNia.View.Controls;
+using ZalraNia.ViewModel;
 
 namespace ZalraNia.View
 {
@@ -11,6 +13,8 @@ namespace ZalraNia.View
         public PATModalWindow()
         {
             InitializeComponent();
+            // The login form has its own login and exit buttons: OK would confirm with no user.
+            DataContextChanged += (s, e) => ConfirmButtons.Visibility = DataContext is LoginViewModel ? Visibility.Collapsed : Visibility.Visible;
         }
     }
 }
