@@ -10,6 +10,7 @@ using PrintEngine.DocumentElements;
 using Xunit;
 using ZalraNia.Model;
 using ZalraNia.Model.DatabaseEngine;
+using ZalraNia.Model.SettingsProvider;
 using ZalraNia.Model.Structure;
 using ZalraNia.ViewModel.Reports;
 
@@ -48,6 +49,12 @@ namespace ZalraNia.Tests
         /// <summary>The document the view model hands to the view, its first page drawn on a bitmap.</summary>
         static Bitmap FirstPage(ReportBaseViewModel report)
         {
+            return Pages(report).First();
+        }
+
+        /// <summary>Every page of the document, each drawn on a bitmap while the document says more follow.</summary>
+        static System.Collections.Generic.IEnumerable<Bitmap> Pages(ReportBaseViewModel report)
+        {
             VirtualizedDocument document = null;
             report.RequestRenderDocument += (s, e) => document = (VirtualizedDocument)s;
             foreach (var lang in report.AvailableLanguages)
@@ -58,15 +65,21 @@ namespace ZalraNia.Tests
             // the logo band gets a plain image here.
             document.RequestLogo = () => new PrintableProportionalImage(new Bitmap(300, 60)) { MaxHeight = 100 };
 
-            Bitmap page = new Bitmap(827, 1169);
-            page.SetResolution(100, 100);
-            using (Graphics g = Graphics.FromImage(page))
+            bool more = true;
+            while (more)
             {
-                g.Clear(Color.White);
-                typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(document, new object[] { new PrintPageEventArgs(g, new Rectangle(50, 50, 727, 1069), new Rectangle(0, 0, 827, 1169), null) });
+                Bitmap page = new Bitmap(827, 1169);
+                page.SetResolution(100, 100);
+                using (Graphics g = Graphics.FromImage(page))
+                {
+                    g.Clear(Color.White);
+                    var e = new PrintPageEventArgs(g, new Rectangle(50, 50, 727, 1069), new Rectangle(0, 0, 827, 1169), null);
+                    typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(document, new object[] { e });
+                    more = e.HasMorePages;
+                }
+                yield return page;
             }
-            return page;
         }
 
         static byte[] Pixels(Bitmap page)
@@ -116,6 +129,35 @@ namespace ZalraNia.Tests
                 () => customerName.Value = "ZORG Inc",
                 () => device.ShortName = "SAW-0042",
                 () => test.ElectricalTests.Single().ElectricalResults.First().Value = "0.98");
+        }
+
+        [Fact]
+        public void DetailedReportPrintsASectionForEachTickedLanguage()
+        {
+            var report = new DetailedReportViewModel(context.Customer, context.Customer, context) { IncludeChilds = true };
+            report.AvailableLanguages = report.AvailableLanguages.Concat(report.AvailableLanguages).ToList();
+            // One device: each language's section (customer header, device, "Approved" line) fills one page.
+            byte[][] pages = Pages(report).Select(Pixels).ToArray();
+            Assert.Equal(2, pages.Length);
+            Assert.Equal(pages[0], pages[1]);
+        }
+
+        [Fact]
+        public void ReportTitleCarriesTheNumberOnlyWhileNumberingIsOn()
+        {
+            // A fresh settings database has numbering off, as the Options box shows it.
+            Func<ReportBaseViewModel> report = () => new GeneralReportViewModel(context.Customer, context.Customer, context);
+            byte[] before = Pixels(FirstPage(report()));
+            using (var settings = SettingsDBContext.GetSettingsContext())
+            {
+                settings.Settings.Single(s => s.Key == "RaportOverallIndex").Value = "8";
+                settings.SaveChanges();
+                Assert.Equal(before, Pixels(FirstPage(report())));
+
+                settings.Settings.Single(s => s.Key == "IsNumerationEnabled").Value = true.ToString();
+                settings.SaveChanges();
+                Assert.NotEqual(before, Pixels(FirstPage(report())));
+            }
         }
 
         [Fact]

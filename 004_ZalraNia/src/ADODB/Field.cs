@@ -8,7 +8,7 @@ namespace ADODB
     /// Embedded COM interop type; the GUID and DispIds must match the registered ADO library or
     /// calls fail at runtime.
     /// </summary>
-    [ComImport, TypeIdentifier, DefaultMember("Value"), Guid("00000569-0000-0010-8000-00AA006D2EA4")]
+    [ComImport, TypeIdentifier, DefaultMember("Value"), Guid("00000569-0000-0010-8000-00AA006D2EA4"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Field : Field20
     {
         /// <summary>

@@ -3,7 +3,7 @@ namespace ADODB
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [ComImport, TypeIdentifier, Guid("00000564-0000-0010-8000-00AA006D2EA4")]
+    [ComImport, TypeIdentifier, Guid("00000564-0000-0010-8000-00AA006D2EA4"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Fields : Fields20
     {
         /// <summary>

@@ -314,6 +314,7 @@ namespace ZalraNia.ViewModel
                     {
                         Test test = new Test();
                         test.Evaluation = modalWindow.Evaluation;
+                        test.Description = modalWindow.Description;
                         test.Date = DateTime.Now;
 
                         // The inspector is recorded only when the main window's data context is

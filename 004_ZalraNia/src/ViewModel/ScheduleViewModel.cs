@@ -100,7 +100,7 @@ namespace ZalraNia.ViewModel
                     {
                         // Missing last test or retest values print as empty text; the evaluation
                         // is looked up by its enum name under the DefaultValues section.
-                        collection.Add(new ScheduleHeaderControl() { DataContext = new { HeaderCustomerId = row.CustomerId, HeaderApplianceId = row.Device.Id, HeaderLocalization = row.Device.Localization, HeaderlastTest = (row.Device.LastTest != null && row.Device.LastTest.Date.HasValue) ? row.Device.LastTest.Date.Value.ToShortDateString() : "", HeaderEvaluation = (row.Device.LastTest != null) ? SettingsProvider.ZalraNiaSettings.Lang.ReadValue("DefaultValues", row.Device.LastTest.Evaluation.ToString()) : "", HeaderNextTest = (row.Device.ReTestDate != null && row.Device.ReTestDate.HasValue) ? row.Device.ReTestDate.Value.ToShortDateString() : "", isHeader = false.ToString() } });
+                        collection.Add(new ScheduleHeaderControl() { DataContext = new { HeaderCustomerId = row.CustomerId, HeaderApplianceId = row.Device.ShortName, HeaderLocalization = row.Device.Localization, HeaderlastTest = (row.Device.LastTest != null && row.Device.LastTest.Date.HasValue) ? row.Device.LastTest.Date.Value.ToShortDateString() : "", HeaderEvaluation = (row.Device.LastTest != null) ? SettingsProvider.ZalraNiaSettings.Lang.ReadValue("DefaultValues", row.Device.LastTest.Evaluation.ToString()) : "", HeaderNextTest = (row.Device.ReTestDate != null && row.Device.ReTestDate.HasValue) ? row.Device.ReTestDate.Value.ToShortDateString() : "", isHeader = false.ToString() } });
                     }
                    
                     FixedDocument doc =PatTools.CreateDocumentFromXamlControl(collection);

@@ -950,7 +950,7 @@ namespace ZalraNia.Model.SettingsProvider
                 _settingsContext.Settings.Add(new Setting()
                 {
                     Key = "IsNumerationEnabled",
-                    Value = "false"
+                    Value = false.ToString()
                 });
                 _settingsContext.SaveChanges();
             }

@@ -23,6 +23,7 @@ namespace ZalraNia.ViewModel.Reports
 		private Tree _root;
 		private int itemsCount;
 		private int currentItem;
+		private int langsLeft;
 		private IEnumerator<Tree> _nodeEnumerator;
 		private IEnumerator<PrintableObject> _printableEnumerator;
 		private IEnumerator<LangProvider> _langEnumerator;
@@ -112,6 +113,7 @@ namespace ZalraNia.ViewModel.Reports
 			}
 
 			_langEnumerator = langProviders.GetEnumerator();
+			langsLeft = langProviders.Count;
 			this.itemsCount = nodeList.Count;
 			this._printableEnumerator = null;
 
@@ -335,6 +337,7 @@ namespace ZalraNia.ViewModel.Reports
 			}
 			else if (_langEnumerator.MoveNext())
 			{
+				langsLeft--;
 				Tree currentUser = ZalraNiaSettings.CreateUserFromRegistrationData();
 
 				List<PrintableObject> printables = new List<PrintableObject>();
@@ -370,12 +373,13 @@ namespace ZalraNia.ViewModel.Reports
 		}
 
 		/// <summary>
-		/// This is true while at least one more device follows. For example, with itemsCount 3 it
-		/// is true for currentItem 0 and 1 and false at 2. With no devices, it is never true.
+		/// This is true while at least one more device or one more language section follows. For
+		/// example, with itemsCount 3 it is true for currentItem 0 and 1, and at 2 only while a
+		/// checked language remains to be printed.
 		/// </summary>
 		private bool HasMoreDataToPrint()
 		{
-			return (currentItem < (itemsCount - 1));
+			return (currentItem < (itemsCount - 1)) || langsLeft > 0;
 		}
 
 		protected override void PrepareDocument(bool preview, bool print)
@@ -402,6 +406,7 @@ namespace ZalraNia.ViewModel.Reports
 			}
 
 			_langEnumerator = langProviders.GetEnumerator();
+			langsLeft = langProviders.Count;
 
 			this.itemsCount = nodeList.Count;
 

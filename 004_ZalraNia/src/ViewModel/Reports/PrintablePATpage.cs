@@ -53,12 +53,13 @@ namespace ZalraNia.ViewModel.Reports
             // Each report ends its printed page, so the next element starts on a new sheet.
             this.BreakAfterPrint = true;
 
-            // Header and pass/fail colours depend on the running software instance. The default
-            // branch leaves whatever values the base class sets, which matters because FailColor
-            // and PassColor are only read for GTXService further down.
+            // Header and pass/fail colours depend on the running software instance. Every instance
+            // but GTXService takes the light blue header of the other reports; FailColor and
+            // PassColor are only read for GTXService further down.
             switch (App.Instance)
             {
                 case App.SoftwareInstance.APLUS:
+                default:
                     this.HeaderBackgroundColor = Color.LightBlue;
                     this.HeaderForegroundColor = Color.Black;
                     this.FailColor = Color.Black;
@@ -73,8 +74,6 @@ namespace ZalraNia.ViewModel.Reports
                     this.HeaderForegroundColor = Color.White;
                     this.FailColor = Color.Red;
                     this.PassColor = Color.Green;
-                    break;
-                default:
                     break;
             }
         }
