@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
@@ -53,7 +54,7 @@ namespace ZalraNia.Tests
         }
 
         /// <summary>Every page of the document, each drawn on a bitmap while the document says more follow.</summary>
-        static System.Collections.Generic.IEnumerable<Bitmap> Pages(ReportBaseViewModel report)
+        static IEnumerable<Bitmap> Pages(ReportBaseViewModel report)
         {
             VirtualizedDocument document = null;
             report.RequestRenderDocument += (s, e) => document = (VirtualizedDocument)s;
