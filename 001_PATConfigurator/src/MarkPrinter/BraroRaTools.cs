@@ -56,12 +56,17 @@ namespace MarkPrinter
         {
             float xWidth = 0;
             float yWidth = 0;
-            // Only A4 sets the millimetre size; for any other paper kind the sizes stay 0 and the
-            // factors become infinity.
+            // A4 uses its exact millimetre size; any other paper kind takes it from the page size,
+            // which is given in hundredths of an inch.
             if (page.Kind == PaperKind.A4)
             {
                 xWidth = 210;
                 yWidth = 297;
+            }
+            else
+            {
+                xWidth = (float)(page.Width * MM_PER_INCH / 100);
+                yWidth = (float)(page.Height * MM_PER_INCH / 100);
             }
             // In landscape the page width and height are swapped against the portrait A4
             // millimetres.
