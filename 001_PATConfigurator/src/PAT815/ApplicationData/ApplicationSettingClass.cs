@@ -1536,9 +1536,9 @@ namespace PAT815.ApplicationData
 
                 while (rdr.Read())
                 {
-                    // GetInt64 on a NULL DIC_Rate throws, for example on rows from before the
-                    // migration. The load then stops at that row, and the error is logged.
-                    _dictionary[dictionary].Add(new dictionaryItem(rdr.GetInt64(0), rdr.GetString(1)));
+                    // A NULL DIC_Rate, for example on rows from before the migration, is read as
+                    // rate 0.
+                    _dictionary[dictionary].Add(new dictionaryItem(rdr.IsDBNull(0) ? 0 : rdr.GetInt64(0), rdr.GetString(1)));
                 }
                 // This sorts by descending rate. For example, rates 1, 7 and 3 become 7, 3 and 1.
                 _dictionary[dictionary].Sort();
