@@ -76,8 +76,7 @@ namespace PAT815.ApplicationData
                 CreateStructure();
         
                 BufforAll();
-                // The returned clone is not used; Dispose is the call that releases the file.
-                connection.Clone();
+                // Dispose is the call that releases the file.
                 connection.Dispose();
                 connection = null;              
                 return true;
@@ -201,10 +200,13 @@ namespace PAT815.ApplicationData
             }
 
             CreateStructure();
+            SQLiteTransaction transaction = null;
             try
             {
+                transaction = connection.BeginTransaction();
                 SQLiteCommand command = new SQLiteCommand();
                 command.Connection = connection;
+                command.Transaction = transaction;
                 // The table is rewritten from the buffer, so rows with unknown keys are dropped.
                 command.CommandText = "DELETE FROM `" + tableSettings + "`";
                 command.ExecuteNonQuery();
@@ -222,10 +224,15 @@ namespace PAT815.ApplicationData
                 }
                 command.Dispose();
                 command = null;
+                transaction.Commit();
 
 
             }
-            catch { return; }
+            catch (Exception ex)
+            {
+                if (transaction != null) transaction.Rollback();
+                Logger.WriteError("ApplicationSettingClass.SaveBuffer:" + ex.Message);
+            }
             connection.Close();
             connection.Dispose();
             connection = null;
