@@ -97,7 +97,8 @@ namespace PAT815.ApplicationData
                 if (!Directory.Exists(Path.GetDirectoryName(currentFile)))
                     Directory.CreateDirectory(Path.GetDirectoryName(currentFile));
                 connection.Open();
-                CreateStructure();
+                if (!CreateStructure())
+                    return false;
                 // Runs VACUUM, which also commits any open transaction.
                 Defragmentacja();
                 return true;
@@ -792,8 +793,9 @@ namespace PAT815.ApplicationData
                         string value = ApplicationSettingClass.SerializeDefaulSettng(newProcedure.configuration[i].setting);
                         comand.Parameters.Add("@TES_Setting", DbType.String).Value = value;
                         n = comand.ExecuteNonQuery();
-                        // The parameters are not cleared here, unlike the meter loop. With a
-                        // second test this command would hold duplicate parameter names.
+                        // The parameters are cleared here, as in the meter loop, so each test
+                        // row binds its own values.
+                        comand.Parameters.Clear();
                         if (n == 0)
                         {
                             RollBackTransaction();
@@ -1093,12 +1095,11 @@ namespace PAT815.ApplicationData
             }
 
             // For example, with 5 tests in proc1 and VisualInspection only in proc1, proc2 must
-            // have 4 tests. The positional loop below can then read past the end of proc2 and
-            // throw.
+            // have 4 tests. The positional loop below then stops at the end of the shorter list.
             if (proc1.configuration.Count + addCount1 + addCount2 != proc2.configuration.Count)
                 return false;
 
-            for (int i = 0; i < proc1.configuration.Count; i++)
+            for (int i = 0; i < proc1.configuration.Count && i < proc2.configuration.Count; i++)
             {
                 if (proc1.configuration[i].typ != proc2.configuration[i].typ)
                     return false;
