@@ -46,9 +46,9 @@ namespace PATConfigurator.Procedures.configurateTestMetod
                 {
                     settings.time = Convert.ToSingle(int.Parse(textBoxISUB_time.Text));
                 }
-                // The field holds milliamps; it is rounded to one decimal and stored in amps, e.g.
-                // "0.26" becomes 0.3 mA, stored as 0.0003.
-                settings.Limit = Convert.ToSingle(Math.Round((double)float.Parse(textBoxISUB_Limit.Text), 1) * 0.001);
+                // The field holds milliamps; it is rounded to two decimals and stored in amps, e.g.
+                // "0.264" becomes 0.26 mA, stored as 0.00026.
+                settings.Limit = Convert.ToSingle(Math.Round((double)float.Parse(textBoxISUB_Limit.Text), 2) * 0.001);
                 parameter.setting = settings;
                 return parameter;
             }
