@@ -82,8 +82,8 @@ namespace PrintEngine.DocumentElements
                 {
                     // Centering moves the area by half of the unused width, for example width 200
                     // and text 120 give a shift of 40.
-                    area = new RectangleF(area.X + (area.Width / 2 - printedArea.Width / 2), area.Y, area.Width, area.Height);
-                    g.DrawString(_text, Font, _foregroundBrush, area);
+                    RectangleF centeredArea = new RectangleF(area.X + (area.Width / 2 - printedArea.Width / 2), area.Y, area.Width, area.Height);
+                    g.DrawString(_text, Font, _foregroundBrush, centeredArea);
                 }
                 else
                 {
@@ -221,8 +221,8 @@ namespace PrintEngine.DocumentElements
                 g.FillRectangle(_backgroundBrush, area);
                 if (UseCenterOfArea)
                 {
-                    area = new RectangleF(area.X + (area.Width / 2 - printedArea.Width / 2), area.Y, area.Width, area.Height);
-                    g.DrawString(_text, Font, _foregroundBrush, area);
+                    RectangleF centeredArea = new RectangleF(area.X + (area.Width / 2 - printedArea.Width / 2), area.Y, area.Width, area.Height);
+                    g.DrawString(_text, Font, _foregroundBrush, centeredArea);
                 }
                 else
                 {
