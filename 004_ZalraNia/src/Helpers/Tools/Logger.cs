@@ -17,11 +17,16 @@ namespace ZalraNia.Helpers.Tools
         static Logger()
         {
             _syncRoot = new object();
-            FileInfo log = new FileInfo(ZalraNiaSettings.GetDataLocalizationPath() + "zalraNia.log");
-            if (log.Exists && log.Length > 1000000L)
+            try
             {
-                File.WriteAllText(ZalraNiaSettings.GetDataLocalizationPath() + "zalraNia.log", string.Empty);
+                FileInfo log = new FileInfo(ZalraNiaSettings.GetDataLocalizationPath() + "zalraNia.log");
+                if (log.Exists && log.Length > 1000000L)
+                {
+                    File.WriteAllText(ZalraNiaSettings.GetDataLocalizationPath() + "zalraNia.log", string.Empty);
+                }
             }
+            catch (Exception)
+            { }
         }
 
         public static void LogError(Exception e)
