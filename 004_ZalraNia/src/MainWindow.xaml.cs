@@ -389,6 +389,9 @@ namespace ZalraNia
                         SettingsProvider.ZalraNiaSettings.ImportClientFile(result.ToList())).ContinueWith(
                             (x) =>
                                 {
+                                  try
+                                  {
+                                    if (x.Exception != null) Logger.LogError(x.Exception);
                                     // Any imported customer database wins. The user picks one, it
                                     // becomes the current context, and measurement parsing is
                                     // skipped.
@@ -500,6 +503,13 @@ namespace ZalraNia
                                         }
 
                                     }
+                                  }
+                                  catch (Exception ex)
+                                  {
+                                      Logger.LogError(ex);
+                                      busyContent.CloseModalWindow();
+                                      this.Model.BusyWindowContent = null;
+                                  }
                                 });
 
                 }
