@@ -109,7 +109,9 @@ namespace ZalraNia.Model.DatabaseEngine
                     }
                     catch (Exception exe)
                     {
-
+                        Helpers.Tools.Logger.LogError(exe);
+                        foreach (var entry in DbContext.ChangeTracker.Entries().Where(e => e.State == System.Data.Entity.EntityState.Added).ToList())
+                            entry.State = System.Data.Entity.EntityState.Detached;
                     }
                 }
             }
@@ -489,6 +491,7 @@ namespace ZalraNia.Model.DatabaseEngine
                                         cmd.Parameters.Clear();
                                         cmd.CommandText = "COMMIT";
                                         cmd.ExecuteNonQuery();
+                                        node = nodeExistedInDatabase;
                                         modalWin.Close();
                                     }
                                     catch (Exception e)
@@ -605,7 +608,7 @@ namespace ZalraNia.Model.DatabaseEngine
             };
             newNode.Values.Add(new TreeValue() { Key = "Id", Parent = newNode, Value = newNode.ShortName });
             newNode.Values.Add(new TreeValue() { Key = "Name", Parent = newNode, Value = newNode.Name });
-            if (row.Table.Columns.Contains("TRE_XMLData") && row["TRE_XMLData"] != null && !((row["TRE_XMLData"]) is DBNull))
+            if (row.Table.Columns.Contains("TRE_XMLData") && row["TRE_XMLData"] != null && !((row["TRE_XMLData"]) is DBNull) && !string.IsNullOrEmpty(row["TRE_XMLData"].ToString()))
             {
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(row["TRE_XMLData"].ToString());
@@ -922,6 +925,8 @@ namespace ZalraNia.Model.DatabaseEngine
             SQLiteConnection clientConnection = null;
             try
             {
+            try
+            {
                 clientConnection = new SQLiteConnection
                                        (
                                         "Data Source=" + path + ";Version=3;" + "PRAGMA count_changes=OFF;" + "PRAGMA temp_store=MEMORY;" + "PRAGMA encoding = \"UTF-8\";" + "PRAGMA locking_mode = EXCLUSIVE;"
@@ -938,6 +943,7 @@ namespace ZalraNia.Model.DatabaseEngine
                 // A file that cannot be opened or queried with the first connection string is
                 // retried with a second one. A failure there is passed up to ClientContext.
                 Helpers.Tools.Logger.LogInfo("Attempt to open password protected database");
+                if (clientConnection != null) clientConnection.Dispose();
                 clientConnection = new SQLiteConnection
                                         (
                                         "Data Source=" + path + ";Version=3;" + "PRAGMA count_changes=OFF;" + "PRAGMA temp_store=MEMORY;" + "PRAGMA encoding = \"UTF-8\";" + "Password=CLIENT_DB_PASSWORD;" + "PRAGMA locking_mode = EXCLUSIVE;"
@@ -991,6 +997,11 @@ namespace ZalraNia.Model.DatabaseEngine
             {
                 clientConnection.Close();
                 clientConnection.Dispose();
+            }
+            }
+            finally
+            {
+                if (clientConnection != null) clientConnection.Dispose();
             }
         }
     }
