@@ -276,7 +276,7 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                     }
 
                     for(int i=0;i<100;i++)
-                         workSheet.Cells[row, 0] = new Cell("" );
+                         workSheet.Cells[row + i, 0] = new Cell("" );
 
 		            workBook.Worksheets = new List<Worksheet>() { workSheet };
                     workBook.Save(FilePath);
