@@ -359,7 +359,7 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                                                 }
                                                 else
                                                 {
-                                                    tree_sb.Append(" ,");
+                                                    tree_sb.Append(linkedfield.Name.ToLower().Contains("date") && !linkedfield.Name.ToLower().Contains("re") ? " , ," : " ,");
                                                 }
                                             }
                                         }
@@ -402,7 +402,10 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                                                     if (value != null && ((value as DateTime?).HasValue || value is DateTime))
                                                     {
                                                         tests_result[test].Add(GetDate(value));
-                                                        tests_result[test].Add(GetTime(value));
+                                                        if (!linkedfield.Name.ToLower().Contains("re"))
+                                                        {
+                                                            tests_result[test].Add(GetTime(value));
+                                                        }
                                                         continue;
                                                     }
 
@@ -413,6 +416,8 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                                                     else
                                                     {
                                                         tests_result[test].Add(" ");
+                                                        if (linkedfield.Name.ToLower().Contains("date") && !linkedfield.Name.ToLower().Contains("re"))
+                                                            tests_result[test].Add(" ");
                                                     }
                                                 }
                                                 else
@@ -426,9 +431,9 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                                         TreeValue value1 = Node.Values.Where(v => v.Key == linkedfield.Name).FirstOrDefault();
                                         if (value1 != null)
                                         {
-                                            // This value is not normalised, so a comma inside it
-                                            // shifts every later column.
-                                            tree_sb.Append(value1.Value + ",");
+                                            // Commas are replaced with spaces because tree_sb is
+                                            // later split on commas into cells.
+                                            tree_sb.Append((value1.Value + "").Replace(",", " ") + ",");
                                         }
                                         else
                                         {
