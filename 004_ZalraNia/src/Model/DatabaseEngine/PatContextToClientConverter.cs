@@ -332,6 +332,12 @@ namespace ZalraNia.Model.DatabaseEngine
 			catch (Exception ex)
 			{
 				Logger.LogError(ex);
+				if (!Connection.AutoCommit)
+				{
+					SQLiteCommand rollbackCommand = Connection.CreateCommand();
+					rollbackCommand.CommandText = "ROLLBACK;";
+					rollbackCommand.ExecuteNonQuery();
+				}
 			}
 		}
 
@@ -781,7 +787,7 @@ namespace ZalraNia.Model.DatabaseEngine
 			{
 				if (et.Type == "HV")
 				{
-					testList += "ValueIEC;";
+					testList += "ValueHV;";
 					////create table
 					cmd.CommandText = "CREATE TABLE IF NOT EXISTS `ValueHV` (`VALk_1_ID` INTEGER PRIMARY KEY,`TES_ID` INTEGER,`VAL_Verdict` INT DEFAULT 0,`VAL_HV_IHV` TEXT, `VAL_HV_IHV_Limit` TEXT , `VAL_HV_Un` TEXT  , `VAL_HV_UHV_Max` TEXT ,`VAL_DateTime` DateTime) ";
 					cmd.ExecuteNonQuery();
@@ -836,7 +842,7 @@ namespace ZalraNia.Model.DatabaseEngine
 			{
 				if (et.Type == "IClamp")
 				{
-					testList += "ValueIEC;";
+					testList += "ValueIClamp;";
 					////create table
 					cmd.CommandText = "CREATE TABLE IF NOT EXISTS `ValueIClamp` (`VALk_1_ID` INTEGER PRIMARY KEY,`TES_ID` INTEGER,`VAL_Verdict` INT DEFAULT 0,`VAL_Iclamp` TEXT, `VAL_Iclamp_Limit` TEXT ,`VAL_DateTime` DateTime) ";
 					cmd.ExecuteNonQuery();
@@ -849,9 +855,9 @@ namespace ZalraNia.Model.DatabaseEngine
 
 					foreach (var v in et.ElectricalResults)
 					{
-						// Matching is by substring here, so a key that contains both "lamp" and
-						// "Limit" fills both values.
-						if (v.Key.Contains("lamp"))
+						// Matching is by substring here; a key that contains "Limit" fills only
+						// the limit value.
+						if (v.Key.Contains("lamp") && !v.Key.Contains("Limit"))
 						{
 							iclamp = v.Value;
 						}
