@@ -467,7 +467,7 @@ namespace ZalraNia.Model.SettingsProvider
                     Command.ExecuteNonQuery();
 
                     //New additional template
-                    Command.CommandText = "Insert Or Replace into `Template` Values (4,1, 'Object', 'Standard object field set',15,1,3,0);";
+                    Command.CommandText = "Insert into `Template` (`Type`,`Name`,`Description`,`IconId`,`IsDefault`,`ObjectType`,`IsHidden`) Values (1, 'Object', 'Standard object field set',15,1,3,0);";
                     Command.ExecuteNonQuery();
 
                     Command.CommandText = "Update `Template` SET `ObjectType` = 4 WHERE `ObjectType` Is Null"; //Unknow object becomes object objecttype
@@ -612,6 +612,12 @@ namespace ZalraNia.Model.SettingsProvider
             {
             }
 
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            Test.RequestValues -= OnTestRequestValue;
+            base.Dispose(disposing);
         }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
