@@ -389,7 +389,9 @@ namespace ZalraNia.Model.SettingsProvider
         }
 
         /// <summary>
-        /// Runs three passes in order. First it resets nodes with a future retest date to Normal.
+        /// Runs three passes in order. First it resets nodes with a future retest date to Normal,
+        /// except Approaching nodes due within RetestOffset days that the last pass would skip as
+        /// notified in the last 7 days.
         /// Next it marks overdue nodes Expired. Last it marks nodes due within RetestOffset days as
         /// Approaching. The notified nodes are then mailed. Errors are logged and not rethrown, so
         /// one bad database does not stop the background loop.
@@ -433,7 +435,8 @@ namespace ZalraNia.Model.SettingsProvider
 
                 if (tmpTreeToRestore != null && tmpTreeToRestore.Count > 0)
                 {
-                    tmpTreeToRestore.Where(t => t.State != State.Normal).ToList()
+                    tmpTreeToRestore.Where(t => t.State != State.Normal && !(t.State == State.Approaching && t.ReTestDate.Value <= remindDate &&
+                                    t.NotificationDate.HasValue && t.NotificationDate.Value.AddDays(7) > DateTime.Now.Date)).ToList()
                                     .ForEach(n => { n.State = State.Normal; });
 
                     Context.ApplyChanges();
@@ -772,8 +775,8 @@ namespace ZalraNia.Model.SettingsProvider
 
         /// <summary>
         /// Makes sure an admin FullInspector exists, matched by the encoded login, and adds the
-        /// report index keys that are missing. The column visibility settings are added on every
-        /// call.
+        /// report index keys that are missing. The column visibility settings are added when they
+        /// are missing.
         /// </summary>
         public static void CreateSettingsContext()
         {
@@ -815,6 +818,8 @@ namespace ZalraNia.Model.SettingsProvider
                 _settingsContext.SaveChanges();
             }
 
+            if (_settingsContext.Settings.Where(x => x.Key == "IsCheckedFieldApproved").FirstOrDefault() == null)
+            {
             _settingsContext.Settings.Add(new Setting()
                 {
                     Key = "IsCheckedId",
@@ -901,6 +906,7 @@ namespace ZalraNia.Model.SettingsProvider
                     Value = "true"
                 });
             _settingsContext.SaveChanges();
+            }
         }
        
         /// <summary>
