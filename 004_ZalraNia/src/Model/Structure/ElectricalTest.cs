@@ -69,7 +69,7 @@ namespace ZalraNia.Model.Structure
                 }
                 else if (mainResult != null)
                     retValue = mainResult.Value;
-                else
+                else if (ElectricalResults.Count > 0)
 
                     retValue = ElectricalResults[0].Value;
                 return retValue;
