@@ -39,17 +39,19 @@ namespace ZalraNia.View.Controls
                     this.Dispatcher.Invoke(new Action(() => dataGridCustomName = dataGridCustom.Name));
                     grid = databaseContext.GetGridWithColumns(dataGridCustomName);
                     // On the first reorder for this grid, this stores every column at its
-                    // collection index and saves it. The foreach cast requires every column to be
-                    // a DataGridTextColumnCustom.
+                    // collection index and saves it. Only DataGridTextColumnCustom columns are
+                    // stored.
                     if (grid == null)
                     {
                         grid = new Grid();
                         grid.ColumnList = new List<GridColumn>();
                         grid.GridId = dataGridCustomName;
                         var i = 0;
-                        foreach (DataGridTextColumnCustom item in dataGridCustom.Columns)
+                        foreach (DataGridColumn column in dataGridCustom.Columns)
                         {
-                            grid.ColumnList.Add(new GridColumn { Name = item.Name, Position = i });
+                            var item = column as DataGridTextColumnCustom;
+                            if (item != null)
+                                grid.ColumnList.Add(new GridColumn { Name = item.Name, Position = i });
                             i++;
                         }
                         (databaseContext as ZalraNiaContext).Grids.Add(grid);
