@@ -98,13 +98,14 @@ namespace ZalraNia.ViewModel
                     ContactPersonDetailsViewModel _editPersonDialog = new ContactPersonDetailsViewModel(personClone);
                     _editPersonDialog.OnConfirmRequest = new RelayCommand<object>((y) =>
                     {
-                        // The detail fields shown by this view are not refreshed here; they update
-                        // only when SelectedPerson is set again.
+                        // The detail fields shown by this view are refreshed by setting
+                        // SelectedPerson again after the values are written back.
                         SelectedPerson.Name = personClone.Name;
                         SelectedPerson.Telephone = personClone.Telephone;
                         SelectedPerson.Email = personClone.Email;
                         SelectedPerson.Description = personClone.Description;
                         SelectedPerson.Address = personClone.Address;
+                        SelectedPerson = SelectedPerson;
                         _editPersonDialog.CloseModalWindow();
                     });
                     ModalPopup = _editPersonDialog;
