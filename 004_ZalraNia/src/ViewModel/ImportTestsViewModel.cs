@@ -289,6 +289,9 @@ namespace ZalraNia.ViewModel
                         catch (Exception ex)
                         {
                             Logger.LogError(ex);
+                            _customerSources.FirstOrDefault(x => { x.Value.Dispose(); return false; });
+                            _customerSources.Clear();
+                            throw;
                         }
                     }
                     ctx.ApplyChanges();
@@ -393,9 +396,8 @@ namespace ZalraNia.ViewModel
                     // attached under the chosen customer.
                     if (SelectedDevice == null)
                     {
-                        // This checks the previous device list, while the new entry goes into the
-                        // freshly built list.
-                        if (!AvaiableDevices.Contains(DefaultDevice))
+                        // This checks the freshly built list, which also receives the new entry.
+                        if (!avaiableDevices.Contains(DefaultDevice))
                         {
                             avaiableDevices.Add(DefaultDevice);
                             DefaultDevice.Parent = CustomerSources[_selectedCustomer].Customer;
