@@ -403,6 +403,7 @@ namespace ZalraNia.Model.DatabaseEngine {
             // voltages.
             ElectricalTest insulationResistance = new ElectricalTest();
             insulationResistance.Type = "RISO";
+            insulationResistance.Parent = parentTest;
             value = GetValue(testRow, "POM_MW_RISO");
             limit = GetValue(testRow, "POM_GW_RISO");
             if (!String.IsNullOrEmpty(value)) {
@@ -479,6 +480,8 @@ namespace ZalraNia.Model.DatabaseEngine {
             }
 
             ElectricalTest voltageInspectionDC = new ElectricalTest();
+            voltageInspectionDC.Type = "U";
+            voltageInspectionDC.Parent = parentTest;
             value = GetValue(testRow, "POM_MW_VDC");
             limit = GetValue(testRow, "POM_GW_VDC");
             if (!String.IsNullOrEmpty(value)) {
@@ -488,7 +491,7 @@ namespace ZalraNia.Model.DatabaseEngine {
                 voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = differentialCurrent });
             }
             if (voltageInspectionDC.ElectricalResults.Count > 1) {
-                voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = differentialCurrent });
+                voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_DC"), Parent = differentialCurrent });
                 voltageInspectionDC.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(voltageInspectionDC);
             }
@@ -630,7 +633,7 @@ namespace ZalraNia.Model.DatabaseEngine {
 
             ElectricalTest templIPLADC = new ElectricalTest();
             templIPLADC.Type = "IPL";
-            temIPLCPE.Parent = parentTest;
+            templIPLADC.Parent = parentTest;
             value = GetValue(testRow, "POM_MW_IPADCNC");
             limit = GetValue(testRow, "POM_GW_IPADCNC");
             if (!String.IsNullOrEmpty(value)) {
@@ -648,7 +651,7 @@ namespace ZalraNia.Model.DatabaseEngine {
 
             ElectricalTest templIPLADCPE = new ElectricalTest();
             templIPLADCPE.Type = "IPL";
-            temIPLCPE.Parent = parentTest;
+            templIPLADCPE.Parent = parentTest;
             value = GetValue(testRow, "POM_MW_IPADCSFC");
             limit = GetValue(testRow, "POM_GW_IPADCSFC");
             if (!String.IsNullOrEmpty(value)) {
@@ -719,6 +722,8 @@ namespace ZalraNia.Model.DatabaseEngine {
             }
 
             ElectricalTest tempIPLHDCSFC = new ElectricalTest();
+            tempIPLHDCSFC.Parent = parentTest;
+            tempIPLHDCSFC.Type = "IPL";
             value = GetValue(testRow, "POM_MW_IPHDCSFC");
             limit = GetValue(testRow, "POM_GW_IPHDCSFC");
             if (!String.IsNullOrEmpty(value)) {

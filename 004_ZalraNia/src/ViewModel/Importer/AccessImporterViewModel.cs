@@ -468,17 +468,17 @@ namespace ZalraNia.ViewModel.Importer
                     db.Inspectors.Where(i => i.Login == inspectorName)
                         .FirstOrDefault();
                 // An unknown inspector name is added as a new tester-only inspector and saved
-                // straight away. The `inspector` variable still holds null, though, so this first
-                // test gets InspectorId -1. Later tests with the same name find the saved
-                // inspector.
+                // straight away, and this test is linked to it. Later tests with the same name
+                // find the saved inspector.
                 if (inspector == null && !string.IsNullOrEmpty(inspectorName))
                 {
-                    db.Inspectors.Add(new Inspector()
+                    inspector = new Inspector()
                     {
                         Login = inspectorName,
                         Name = inspectorName,
                         Type = InspectorType.TesterOnlyInspector
-                    });
+                    };
+                    db.Inspectors.Add(inspector);
                     db.SaveChanges();
                 }
 
@@ -685,6 +685,7 @@ namespace ZalraNia.ViewModel.Importer
             ///RISO
             var rISO = new ElectricalTest();
             rISO.Type = "RISO";
+            rISO.Parent = parentTest;
             value = GetValue(testRow, "POM_MW_RISO");
             limit = GetValue(testRow, "POM_GW_RISO");
             if (!string.IsNullOrEmpty(value))
@@ -792,6 +793,8 @@ namespace ZalraNia.ViewModel.Importer
 
             ///U DC
             var u3 = new ElectricalTest();
+            u3.Type = "U";
+            u3.Parent = parentTest;
             value = GetValue(testRow, "POM_MW_VDC");
             limit = GetValue(testRow, "POM_GW_VDC");
             if (!string.IsNullOrEmpty(value))
@@ -805,7 +808,7 @@ namespace ZalraNia.ViewModel.Importer
 
             if (u3.ElectricalResults.Count > 1)
             {
-                u3.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = iDelta });
+                u3.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_DC"), Parent = iDelta });
                 u3.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(u3);
             }
@@ -1135,6 +1138,8 @@ namespace ZalraNia.ViewModel.Importer
             }
 
             var iPLzanact = new ElectricalTest();
+            iPLzanact.Parent = parentTest;
+            iPLzanact.Type = "IPL";
             value = GetValue(testRow, "POM_MW_IPHDCSFC");
             limit = GetValue(testRow, "POM_GW_IPHDCSFC");
             if (!string.IsNullOrEmpty(value))
