@@ -334,10 +334,20 @@ namespace ZalraNia.ViewModel
                         // chosen file because overwrite is true.
                         Thread th = new Thread(delegate()
                         {
-                            //Copy output file to selected path
-                            File.Copy(PatContextToClientConverter.CreateClientDatabase(_dbContext, false), dlg.FileName, true);
-                            viewModel.CloseModalWindow();
-                            this.BusyWindowContent = null;
+                            try
+                            {
+                                //Copy output file to selected path
+                                File.Copy(PatContextToClientConverter.CreateClientDatabase(_dbContext, false), dlg.FileName, true);
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.LogError(ex);
+                            }
+                            finally
+                            {
+                                viewModel.CloseModalWindow();
+                                this.BusyWindowContent = null;
+                            }
                         });
                         th.Start();
                     }
@@ -361,10 +371,20 @@ namespace ZalraNia.ViewModel
                         this.BusyWindowContent = viewModel;
                         Thread th = new Thread(delegate()
                         {
-                            //Copy output file to selected path
-                            File.Copy(PatContextToClientConverter.CreateClientDatabase(_dbContext,true), dlg.FileName, true);
-                            viewModel.CloseModalWindow();
-                            this.BusyWindowContent = null;
+                            try
+                            {
+                                //Copy output file to selected path
+                                File.Copy(PatContextToClientConverter.CreateClientDatabase(_dbContext,true), dlg.FileName, true);
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.LogError(ex);
+                            }
+                            finally
+                            {
+                                viewModel.CloseModalWindow();
+                                this.BusyWindowContent = null;
+                            }
                         });
                         th.Start();
                     }
@@ -856,6 +876,7 @@ namespace ZalraNia.ViewModel
                 // context are lost when the reference is replaced.
                 _dbContext.ApplyChanges();
                 _dbContext = sender as IDatabaseContext;
+                this.CurrentCustomer = _dbContext.Customer;
                 if (RequestTreeExpand != null)
                 {
                     // Tree expansion is raised with the node that was selected before the change,
