@@ -51,30 +51,35 @@ namespace ZalraNia.ViewModel
         }
 
         /// <summary>
-        /// Collects the children and grandchildren of the first node to move, two levels deep; any
+        /// Collects all descendants of every node to move, at any depth; any
         /// exception leaves the ids gathered so far.
         /// </summary>
         private List<Int64> prepareChildList()
         {
             List<Int64> _result = new List<Int64>();
-            Tree _root = _nodes.FirstOrDefault<Tree>();
-            if (_root != null)
+            Stack<Tree> _pending = new Stack<Tree>();
+            foreach (var _root in _nodes)
             {
-                try
+                if (_root != null)
+                    _pending.Push(_root);
+            }
+            try
+            {
+                while (_pending.Count > 0)
                 {
-                    var _list = prepareChildList(_root);
+                    Tree _current = _pending.Pop();
+                    var _list = prepareChildList(_current);
                     if (_list != null && _list.Count > 0)
                         _result.AddRange(_list);
-                    foreach (var item in _root.Childs)
+                    foreach (var item in _current.Childs)
                     {
-                        _list = prepareChildList(item);
-                        if (_list != null && _list.Count > 0)
-                            _result.AddRange(_list);
+                        if (item != null)
+                            _pending.Push(item);
                     }
                 }
-                catch (Exception)
-                {
-                }
+            }
+            catch (Exception)
+            {
             }
             return _result;
         }
@@ -89,7 +94,7 @@ namespace ZalraNia.ViewModel
         public List<Tree> ContainerItems
         {
             // Built anew on every read. Drops the places sharing the first node's short name and
-            // its children and grandchildren, e.g. its own child folders; with no nodes to move
+            // all descendants of the nodes to move, e.g. their own child folders; with no nodes to move
             // this throws.
             get
             {
