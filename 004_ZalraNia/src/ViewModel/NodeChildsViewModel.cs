@@ -262,10 +262,10 @@ namespace ZalraNia.ViewModel
                 var modal = new ModalViewModel();
                 modal.Caption = ZalraNiaSettings.Lang.ReadValue("Dialogs", "Confirmation");
                 var node = x as Tree; // Checks the command parameter
-                // Whenever a child is selected, the node to delete comes from
-                // SelectedElementToPrint rather than the command parameter, and that value is kept
+                // When the parameter is not a Tree and a child is selected, the node to delete comes
+                // from SelectedElementToPrint, and that value is kept
                 // equal to _selectedChild by the SelectedChild accessors.
-                if (_selectedChild != null)
+                if (node == null && _selectedChild != null)
                 {
                     node = MainWindowViewModel.SelectedElementToPrint;
                 }
@@ -376,6 +376,7 @@ namespace ZalraNia.ViewModel
                     currnet.Type = type;
                     currnet.TemplateId = modalContent.SelectedTemplate.Id;
 
+                    modalContent.HasError = false;
                     if (!this.ValidateNode(currnet))
                     {
                         modalContent.HasError = true;
@@ -386,9 +387,6 @@ namespace ZalraNia.ViewModel
                         this.Root = currnet;
                         modalContent.CloseModalWindow();
                     }
-                    // HasError is reset to false at the end of this handler, including right after
-                    // the validation failure above sets it.
-                    modalContent.HasError = false;
                 });
                 modalContent.OnCancelRequest = new RelayCommand<object>(y =>
                 {
@@ -433,6 +431,7 @@ namespace ZalraNia.ViewModel
                         }
                     }
                     currnet.Type = type;
+                    modalContent.HasError = false;
                     if (!this.ValidateNode(currnet))
                     {
                         modalContent.HasError = true;
@@ -450,8 +449,6 @@ namespace ZalraNia.ViewModel
                         modalContent.CloseModalWindow();
                         this.Root = currnet;
                     }
-
-                    modalContent.HasError = false;
                 });
 
                 modalContent.OnCancelRequest = new RelayCommand<object>(y =>
