@@ -159,10 +159,11 @@ namespace ZalraNia.ViewModel
                 modal.Message = String.Format(ZalraNiaSettings.Lang.ReadValue("Dialogs", "NodeDeletion"), ZalraNiaSettings.Lang.ReadValue("DeletionInfo", "Device") + " ", String.Concat(!String.IsNullOrEmpty(node.Name) ? node.Name : node.ShortName, "\n"));
                 modal.OnConfirmRequest = new RelayCommand<object>(delegate(object y)
                 {
-                    // The parent is read before the node is unlinked. A node with no parent throws
-                    // here, so a root node cannot be deleted this way.
+                    // The parent is read before the node is unlinked. A node with no parent has
+                    // no child list to leave, and the view then goes to the top of the tree.
                     Tree rTree = node.Parent;
-                    rTree.Childs.Remove(node);
+                    if (rTree != null)
+                        rTree.Childs.Remove(node);
                     RaiseOnSaveDataRequest(node);
                     Root = rTree;
                     (context as ZalraNiaContext).Trees.Remove(node);
