@@ -172,15 +172,22 @@ namespace ZalraNia.ViewModel
                 Settings.Default.OverallReportValue = OverallReportValue;
                 Settings.Default.PrintLogo = PrintLogo;
                 Settings.Default.ShowNavigatonTree = ShowTree;
-                // The mail fields and LogoPath are reset only in Settings.Default. EmailHost,
-                // EmailPort, EmailLogin and EmailPassword keep their old text and raise no change
-                // until the view model is rebuilt. RetestOffset, the send-to flags and the
-                // database indexes are not reset.
+                // The mail fields and LogoPath are reset in Settings.Default, and EmailHost,
+                // EmailPort, EmailLogin and EmailPassword are refreshed to match. RetestOffset,
+                // the send-to flags and the database indexes are not reset.
                 Settings.Default.LogoPath = string.Empty;
                 Settings.Default.MailerPort = -1;
                 Settings.Default.MailerHost = string.Empty;
                 Settings.Default.MailerUserName = string.Empty;
                 Settings.Default.MailerUserPassword = string.Empty;
+                _emailHost = Settings.Default.MailerHost;
+                _emailPort = Settings.Default.MailerPort.ToString();
+                _emailLogin = Settings.Default.MailerUserName;
+                _emailPassword = Settings.Default.MailerUserPassword;
+                RaisePropertyChanged("EmailHost");
+                RaisePropertyChanged("EmailPort");
+                RaisePropertyChanged("EmailLogin");
+                RaisePropertyChanged("EmailPassword");
                 // An empty LogoUrl makes the getter return the built-in image.
                 LogoUrl = string.Empty;
 
