@@ -2305,7 +2305,7 @@ namespace ZalraNia.ViewModel.Reports
                                 foreachspec[2] = _lang.ReadValue("DefaultValues", "Housing");
                                 foreachspec[3] = _lang.ReadValue("DefaultValues", "MechanicalElements");
                                 foreachspec[4] = _lang.ReadValue("DefaultValues", "SeciurityElements");
-                                if (!foreachspec.Contains(_QMKey))
+                                if (_QMKey == "Status")
                                 {
                                     // An untranslated value falls back to the stored value, but
                                     // only when ReadValue returns an empty string.
@@ -2427,7 +2427,7 @@ namespace ZalraNia.ViewModel.Reports
                                         count2++;
                                     }
                                 }
-                                else if (_QMKey != "Status")
+                                else if (!foreachspec.Contains(_QMKey))
                                 {
                                     sads = true;
                                     sads2 = _QMKey;
@@ -2784,10 +2784,10 @@ namespace ZalraNia.ViewModel.Reports
                         g.DrawRectangle(Pens.Black, _Pomiar.X, _Pomiar.Y, 313.5f, 17.5f);
 
                         // Unlike the other overload, this verdict row shows the visual inspection
-                        // test's own evaluation. It needs such a test to exist; without one,
-                        // idTest is null and the page ends through the outer catch.
+                        // test's own evaluation. Without such a test, the overall test evaluation
+                        // is shown instead.
                         ElectricalTest idTest = _test.ElectricalTests.Where(t => (t.Type.ToLower() == "visualinspection" || t.Type.ToLower() == "test wizualny")).FirstOrDefault();
-                        _RCDQM = new PrintEngine.DocumentElements.PrintableTextCell(_lang.ReadValue(idTest.Evaluation.ToString()), Color.White,
+                        _RCDQM = new PrintEngine.DocumentElements.PrintableTextCell(_lang.ReadValue(idTest != null ? idTest.Evaluation.ToString() : _test.Evaluation.ToString()), Color.White,
                                                                                   Color.Black)
                         {
                             Font = new Font("Arial", _Font10, FontStyle.Bold),
