@@ -34,7 +34,7 @@ namespace ZalraNia.ViewModel
                 _dateFrom = value;
                 this.RaisePropertyChanged("DateFrom");
                 // Every change of either date clears the grid and starts a fresh background load,
-                // so two quick changes can run two loads at once and both add rows.
+                // so two quick changes can run two loads at once, but only the latest adds rows.
                 PrepareData();
             }
         }
@@ -152,6 +152,8 @@ namespace ZalraNia.ViewModel
             }
         }
 
+        volatile int _loadGeneration;
+
         bool _IsBusy;
         public bool IsBusy
         {
@@ -217,6 +219,7 @@ namespace ZalraNia.ViewModel
         private void PrepareData()
         {
             this.SchedList.Clear();
+            int generation = ++_loadGeneration;
 
             GC.Collect();
             GC.WaitForPendingFinalizers();
@@ -228,6 +231,8 @@ namespace ZalraNia.ViewModel
                 // Task for preparing data to shedule grid
                 Task prepareDataTask = new Task(() =>
                 {
+                    try
+                    {
                     // IsBusy is raised from the worker thread; it returns to false once all rows
                     // are queued, which may be before the dispatcher has added them all.
                     IsBusy = true;
@@ -269,6 +274,7 @@ namespace ZalraNia.ViewModel
                                             {
                                                 // Customer and device are captured per iteration, so
                                                 // each queued row keeps its own device.
+                                                if (generation == _loadGeneration)
                                                 SchedList.Add(new SchedGridRow() { CustomerId = Customer.ShortName, Device = device });
                                             }));
                                         }
@@ -279,6 +285,7 @@ namespace ZalraNia.ViewModel
                                     // add row to schedule grid
                                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                     {
+                                        if (generation == _loadGeneration)
                                         SchedList.Add(new SchedGridRow() { CustomerId = Customer.ShortName, Device = device });
                                     }));
                                 }
@@ -287,11 +294,20 @@ namespace ZalraNia.ViewModel
                     }
 
 
-                    IsBusy = false;
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.LogError(ex);
+                    }
+                    finally
+                    {
+                        if (generation == _loadGeneration)
+                            IsBusy = false;
+                    }
                 });
 
-                // Exceptions thrown inside the task are not caught by the surrounding handler; it
-                // only covers creating and starting the task.
+                // Exceptions thrown inside the task are logged there; the surrounding handler only
+                // covers creating and starting the task.
                 prepareDataTask.Start();
             }
             catch (Exception ex)
