@@ -1895,6 +1895,7 @@ namespace ZalraNia.ViewModel
                             }
                         }
                         _node.Type = type;
+                        modalContent.HasError = false;
                         if (!ValidateNodeValues(_node))
                         {
                             modalContent.HasError = true;
@@ -1911,9 +1912,6 @@ namespace ZalraNia.ViewModel
                             modalContent.CloseModalWindow();
                             this.SelectedNode = _node; //ukazuje na nowo dodany węzeł w drzewie
                         }
-                        // HasError is cleared after every attempt, including the invalid case
-                        // above.
-                        modalContent.HasError = false;
                     }
                 });
                 modalContent.OnCancelRequest = new RelayCommand<object>(y =>
@@ -1961,6 +1959,7 @@ namespace ZalraNia.ViewModel
                     {
                         _node.ContactPersonId = modalContent.ContatcPerson.Id;
                     }
+                    modalContent.HasError = false;
                     if (!ValidateNodeValues(_node))
                     {
                         modalContent.HasError = true;
@@ -1971,7 +1970,6 @@ namespace ZalraNia.ViewModel
                         SelectedNode = _node;
                         modalContent.CloseModalWindow();
                     }
-                    modalContent.HasError = false;
                 });
                 modalContent.OnCancelRequest = new RelayCommand<object>(y =>
                 {

@@ -264,8 +264,8 @@ namespace ZalraNia.ViewModel
                     mNode.Type = type;
                     mNode.TemplateId = modalContent.SelectedTemplate.Id;
 
-                    // An invalid Id only flags the error. The HasError reset below then clears the
-                    // flag again straight away, and the dialog stays open either way.
+                    // An invalid Id flags the error, and the dialog stays open.
+                    modalContent.HasError = false;
                     if (!ValidateNode(mNode))
                     {
                         modalContent.HasError = true;
@@ -281,7 +281,6 @@ namespace ZalraNia.ViewModel
                         Root = mNode;
                         modalContent.CloseModalWindow();
                     }
-                    modalContent.HasError = false;
                 });
                 modalContent.OnCancelRequest = new RelayCommand<object>(delegate(object y)
                 {
