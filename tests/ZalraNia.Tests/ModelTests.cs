@@ -235,6 +235,10 @@ namespace ZalraNia.Tests
             context.ApplyChanges();
 
             ZalraNiaSettings.CheckNodesStatus(context);
+            // Noticed today (the mail step stamps this): the next round, within the 7 quiet days,
+            // keeps the device approaching.
+            approaching.NotificationDate = DateTime.Now;
+            ZalraNiaSettings.CheckNodesStatus(context);
 
             var reopened = ZalraNiaContext.CreateContext(DataFolder.FileOf("C5"), false);
             Assert.Equal(State.Expired, reopened.Trees.Single(t => t.ShortName == "Old").State);
@@ -304,7 +308,11 @@ namespace ZalraNia.Tests
             var context = DataFolder.Customer("C7");
             var device = DataFolder.Node(context.Customer, TreeType.Device, "D1");
             DataFolder.AddTest(device, DateTime.Today.AddDays(-1), Evaluation.PASS);
-            DataFolder.AddTest(device, DateTime.Today, Evaluation.FAIL);
+            var failed = DataFolder.AddTest(device, DateTime.Today, Evaluation.FAIL);
+            var clamp = new ElectricalTest { Parent = failed, Type = "IClamp", Date = DateTime.Today, Evaluation = Evaluation.FAIL };
+            clamp.ElectricalResults.Add(new ElectricalResult { Parent = clamp, Key = "Iclamp", Value = "4.2", IsDefault = true });
+            clamp.ElectricalResults.Add(new ElectricalResult { Parent = clamp, Key = "Iclamp_Limit", Value = "3.5", IsLimit = true });
+            failed.ElectricalTests.Add(clamp);
             context.ApplyChanges();
 
             string client = PatContextToClientConverter.CreateClientDatabase(context, true);
@@ -319,6 +327,8 @@ namespace ZalraNia.Tests
                     Assert.True(rd.Read()); Assert.Equal("C7", rd.GetString(0));
                     Assert.True(rd.Read()); Assert.Equal("D1", rd.GetString(0));
                 }
+                cmd.CommandText = "Select `TES_TestList` || ' ' || `VAL_Iclamp` from `Tests` join `ValueIClamp` on `TES_ID` = `TESk_1_ID`";
+                Assert.Equal("ValueRPE;ValueIClamp; 4.2", cmd.ExecuteScalar());
             }
 
             string file = DataFolder.FileOf("C7");
