@@ -26,12 +26,12 @@ namespace MarkPrinter
         {
             if (string.IsNullOrEmpty(value))
                 return EnumUnit.NaN;
-            foreach (EnumUnit prefix in Enum.GetValues(typeof(EnumUnit)))
+            foreach (EnumUnit unit in Enum.GetValues(typeof(EnumUnit)))
             {
                 // The first enum member whose name ends the text wins, so declaration order
                 // decides between names where one is a suffix of another.
-                if (value.EndsWith(prefix.ToString()))
-                    return prefix;
+                if (value.EndsWith(unit.ToString()))
+                    return unit;
             }
             return EnumUnit.NaN;
         }
@@ -44,10 +44,10 @@ namespace MarkPrinter
             // NormaliseString before reading the unit.
             if (value.EndsWith("%"))
                 return "%";
-            foreach (EnumUnit prefix in Enum.GetValues(typeof(EnumUnit)))
+            foreach (EnumUnit unit in Enum.GetValues(typeof(EnumUnit)))
             {
-                if (value.EndsWith(prefix.ToString()))
-                    return prefix.ToString();
+                if (value.EndsWith(unit.ToString()))
+                    return unit.ToString();
             }
             return string.Empty;
         }
@@ -149,12 +149,12 @@ namespace MarkPrinter
             if (wynik)
             {
                 // odczytaj przedrostek
-                foreach (EnumPrefix jednostka in Enum.GetValues(typeof(EnumPrefix)))
+                foreach (EnumPrefix przedrostek in Enum.GetValues(typeof(EnumPrefix)))
                 {
-                    if (valueString.EndsWith(jednostka.ToString()))
+                    if (valueString.EndsWith(przedrostek.ToString()))
                     {
-                        prefix = jednostka;
-                        valueString = valueString.Remove(valueString.Length - jednostka.ToString().Length);
+                        prefix = przedrostek;
+                        valueString = valueString.Remove(valueString.Length - przedrostek.ToString().Length);
                         // The flag stays true even if no prefix matches, so a value with a unit
                         // but no prefix still parses.
                         wynik = true;
@@ -251,12 +251,12 @@ namespace MarkPrinter
             }
 
             EnumPrefix prefix = EnumPrefix.NaN;
-            foreach (EnumPrefix jednostka in Enum.GetValues(typeof(EnumPrefix)))
+            foreach (EnumPrefix przedrostek in Enum.GetValues(typeof(EnumPrefix)))
             {
-                if (valueString.EndsWith(jednostka.ToString()))
+                if (valueString.EndsWith(przedrostek.ToString()))
                 {
-                    prefix = jednostka;
-                    valueString = valueString.Remove(valueString.Length - jednostka.ToString().Length);
+                    prefix = przedrostek;
+                    valueString = valueString.Remove(valueString.Length - przedrostek.ToString().Length);
                     break;
                 }
             }

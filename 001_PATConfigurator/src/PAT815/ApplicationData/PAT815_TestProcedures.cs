@@ -18,8 +18,6 @@ namespace PAT815.ApplicationData
     {
         /// <summary>
         /// Schema version this code writes into Config and expects after an upgrade.
-        /// UpdateAutoprocedure compares against the literal 2, so a change here needs the same
-        /// change there.
         /// </summary>
         private const int currentVersion = 2;
         internal const string tableProcedureListName = "Procedures";
@@ -259,7 +257,7 @@ namespace PAT815.ApplicationData
             try
             {
                 int version = getFileVersion();
-                if (version == 2)
+                if (version == currentVersion)
                     return true;
                 SQLiteCommand comand = null;
                 if (version <= 1)
@@ -299,7 +297,7 @@ namespace PAT815.ApplicationData
                     version = getFileVersion();
                 }
 
-                if (version == 2)
+                if (version == currentVersion)
                     return true;
                 return false;
             }
@@ -444,7 +442,7 @@ namespace PAT815.ApplicationData
         {
             SQLiteCommand comand = new SQLiteCommand();
             SQLiteDataReader reader = null;
-            List<Procedure> ALPMList = new List<Procedure>();
+            List<Procedure> procedureList = new List<Procedure>();
             try
             {
                 comand.Connection = connection;
@@ -491,7 +489,7 @@ namespace PAT815.ApplicationData
                         // the positional reads cover the first columns. A NULL from an old row
                         // reads as false.
                         newProd.MultiBoxMode = reader["PRO_MultiBoxMode"].ToString().toBool(false);
-                        ALPMList.Add(newProd);
+                        procedureList.Add(newProd);
                     }
                     catch
                     {
@@ -513,9 +511,9 @@ namespace PAT815.ApplicationData
                     reader = null;
                 }
             }
-            Procedure[] retVal = ALPMList.ToArray();
-            ALPMList.Clear();
-            ALPMList = null;
+            Procedure[] retVal = procedureList.ToArray();
+            procedureList.Clear();
+            procedureList = null;
             return retVal;
         }
 
@@ -764,12 +762,12 @@ namespace PAT815.ApplicationData
                 }
                 comand.Parameters.Clear();
                 comand.CommandText = "SELECT last_insert_rowid();";
-                object biv = comand.ExecuteScalar();
+                object newId = comand.ExecuteScalar();
                 // If last_insert_rowid does not come back as a long, nothing else is written. The
                 // procedure row is still committed and the method returns 0, the default ID.
-                if (biv is long)
+                if (newId is long)
                 {
-                    newProcedure.ID = (long)biv;
+                    newProcedure.ID = (long)newId;
                     for (int i = 0; i < meterMerge.Length; i++)
                     {
                         comand.CommandText = "INSERT INTO `MeterMerge`(`MET_Name`,`PRO_ID`) VALUES (@MET_Name, @PRO_ID);";

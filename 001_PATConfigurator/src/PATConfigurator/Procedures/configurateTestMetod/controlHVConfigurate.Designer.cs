@@ -87,7 +87,7 @@ namespace PATConfigurator.Procedures.configurateTestMetod
             0,
             0,
             0});
-            this.textBoxHV_time.ValueChanged += new System.EventHandler(this.textBoxPowerTest_time_ValueChanged);
+            this.textBoxHV_time.ValueChanged += new System.EventHandler(this.textBoxHV_ValueChanged);
             // 
             // labelHV_TimeError
             // 
@@ -124,7 +124,7 @@ namespace PATConfigurator.Procedures.configurateTestMetod
             this.textBoxUn.Name = "textBoxUn";
             this.textBoxUn.Size = new System.Drawing.Size(113, 21);
             this.textBoxUn.TabIndex = 14;
-            this.textBoxUn.SelectedIndexChanged += new System.EventHandler(this.textBoxPowerTest_time_ValueChanged);
+            this.textBoxUn.SelectedIndexChanged += new System.EventHandler(this.textBoxHV_ValueChanged);
             // 
             // labelHV_LimitError
             // 
@@ -146,7 +146,7 @@ namespace PATConfigurator.Procedures.configurateTestMetod
             this.textBoxHV_Limit.Name = "textBoxHV_Limit";
             this.textBoxHV_Limit.Size = new System.Drawing.Size(113, 20);
             this.textBoxHV_Limit.TabIndex = 16;
-            this.textBoxHV_Limit.TextChanged += new System.EventHandler(this.textBoxPowerTest_time_ValueChanged);
+            this.textBoxHV_Limit.TextChanged += new System.EventHandler(this.textBoxHV_ValueChanged);
             // 
             // labelHV_limit
             // 

@@ -50,7 +50,7 @@ namespace PATConfigurator.Procedures.configurateTestMetod
                 TestParameter testParameterHV = new TestParameter();
                 testParameterHV.typ = CommunicationHandler.MeasurementType.HV;
                 defaultSettinTestParameterHV d = new defaultSettinTestParameterHV();
-                d.time = (int)int.Parse(textBoxHV_time.Text);
+                d.time = int.Parse(textBoxHV_time.Text);
                 // The stored voltage is the HVMode value of the selected entry cast to int.
                 // FillConfiguration casts it back to HVMode to reselect the entry.
                 d.U = (int)((KeyValuePair<HVMode, string>)textBoxUn.SelectedItem).Key;
@@ -84,7 +84,7 @@ namespace PATConfigurator.Procedures.configurateTestMetod
         /// Shared by the time, voltage and limit controls so their error labels refresh on every
         /// edit. The result is not used here.
         /// </summary>
-        private void textBoxPowerTest_time_ValueChanged(object sender, EventArgs e)
+        private void textBoxHV_ValueChanged(object sender, EventArgs e)
         {
             ValidateConfiguration();
         }
