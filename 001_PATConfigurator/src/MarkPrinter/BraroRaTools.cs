@@ -252,7 +252,7 @@ namespace MarkPrinter
             for (int i = 0; i < 4; i++)
             {
                 int fraction = (int)Math.Pow(10, 3 - i);
-                int wartosc = (int)(value / fraction);
+                int wartosc = value / fraction;
                 value -= wartosc * fraction;
 
                 if (wartosc > 0)
@@ -310,7 +310,7 @@ namespace MarkPrinter
         {
             // The image is copied to a Bitmap first so the Bitmap overload can be used.
             Bitmap bmp = new Bitmap(original);
-            bmp = (Bitmap)MakeColorImageToGrayscale(bmp);
+            bmp = MakeColorImageToGrayscale(bmp);
             return bmp;            
         }
 

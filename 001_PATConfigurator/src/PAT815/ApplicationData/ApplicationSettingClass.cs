@@ -460,7 +460,7 @@ namespace PAT815.ApplicationData
             }
         }
 
-        #region ZwolnieniowĂłr zasobu przez SQLightDSHA
+        #region ZwolnieniowĂłr zasobu przez SQLite
 
         /// <summary>
         /// There is only one flag and no nesting. A Begin while a transaction is open is ignored,
