@@ -34,8 +34,7 @@ namespace CyvoTix.PrinterManager
     {
       // Matching ignores case, so "PL" and "pl" both select code page 852. A null language throws
       // here, which makes the constructor fail.
-      String lan = language.ToLower();
-      switch (lan)
+      switch (language.ToLower())
       {
         case "pl":
           return Encoding.GetEncoding(852);
@@ -51,8 +50,7 @@ namespace CyvoTix.PrinterManager
     /// <returns>The encoding sequence.</returns>
     private String RetrieveEncodingSequence(string language)
     {
-      String lan = language.ToLower();
-      switch (lan)
+      switch (language.ToLower())
       {
         case "pl":
           return "CE852";
@@ -229,10 +227,6 @@ namespace CyvoTix.PrinterManager
     /// <returns>The sequence.</returns>
     public byte[] QRCodeSequence(int verticalPosition, int horizontalPosition, string data)
     {
-      StringBuilder dataBuilder = new StringBuilder();
-      dataBuilder.Append(data);
-      String qrCodeData = dataBuilder.ToString();
-
       MemoryStream stream = new MemoryStream();
       byte[] sequence = Sequence("V" + verticalPosition.ToString());
       stream.Write(sequence, 0, sequence.Length);
@@ -249,7 +243,7 @@ namespace CyvoTix.PrinterManager
       // The count is zero-padded to exactly four digits: 37 bytes gives "0037". Only the last four
       // digits are kept.
       lengthFor2D = lengthFor2D.Substring(lengthFor2D.Length - 4, 4);
-      sequence = Sequence("BQ1003,3" + lengthFor2D + qrCodeData);
+      sequence = Sequence("BQ1003,3" + lengthFor2D + data);
       stream.Write(sequence, 0, sequence.Length);
       return stream.ToArray();
     }
@@ -472,8 +466,7 @@ namespace CyvoTix.PrinterManager
       imageStream.Position = 0;
 
       // Centring subtracts half the pixel width: a 200 pixel image centred at 400 starts at 300.
-      byte[] sequence = BmpImageSequence(verticalPosition, imageCenter - imageWidth / 2, imageStream);
-      return sequence;
+      return BmpImageSequence(verticalPosition, imageCenter - imageWidth / 2, imageStream);
     }
 
     /// <summary>Loads the predefined logo into memory.</summary>
