@@ -95,15 +95,15 @@ namespace ZalraNia.ViewModel.Reports
             TextCustomerRect.Y = y;
             RectangleF TexRect = TextCustomerRect;
             bool isCity = false;
-            bool setXX = false;
-            float XX = TexRect.X;
+            bool zipCodePrinted = false;
+            float cityWidth = TexRect.X;
             float YY = TexRect.Y;
 
             long zipCodeId = 0, cityId = 0;
 
             // If there is no "City" row, FirstOrDefault returns null and reading Id throws. The
             // empty catch then leaves the rows in their stored order, and the loop still copes
-            // with city-before-zip through isCity and XX.
+            // with city-before-zip through isCity and cityWidth.
             try
             {
                 // The reordering matches the raw, untranslated keys, while the loop below compares
@@ -168,7 +168,7 @@ namespace ZalraNia.ViewModel.Reports
                         MaxWidth = (printableArea.Width / 2)
                     }.Print(g, TexRect, out _PrintingFinished);
                     txtRec.Width = FieldSizeTitle.Width;
-                    setXX = true;
+                    zipCodePrinted = true;
                 }
 
                 else if ((tmp == _lang.ReadValue("ZipCode") && tmpval != "") && isCity)
@@ -180,13 +180,13 @@ namespace ZalraNia.ViewModel.Reports
                     };
 
                     float _x = TexRect.X;
-                    TexRect.X += (XX + 1);
+                    TexRect.X += (cityWidth + 1);
                     FieldSizeTitle = zipCodeCell.Print(g, TexRect, out _PrintingFinished);
                     TexRect.X = _x;
                     txtRec.Width = FieldSizeTitle.Width;
                     isCity = false;
                 }
-                else if (tmp == _lang.ReadValue("City") && setXX && tmpval != "")
+                else if (tmp == _lang.ReadValue("City") && zipCodePrinted && tmpval != "")
                 {
                     PrintableTextCell cityCell = new PrintableTextCell(tmpval, Color.White)
                     {
@@ -198,7 +198,7 @@ namespace ZalraNia.ViewModel.Reports
                     FieldSizeTitle = cityCell.Print(g, TexRect, out _PrintingFinished);
                     TexRect.X = _x1;
                 }
-                else if (tmp == _lang.ReadValue("City") && !setXX && tmpval != "")
+                else if (tmp == _lang.ReadValue("City") && !zipCodePrinted && tmpval != "")
                 {
                     FieldSizeTitle = new PrintableTextCell(tmpval, Color.White)
                     {
@@ -206,7 +206,7 @@ namespace ZalraNia.ViewModel.Reports
                         MaxWidth = (printableArea.Width / 2)
                     }.Print(g, TexRect, out _PrintingFinished);
                     isCity = true;
-                    XX = FieldSizeTitle.Width;
+                    cityWidth = FieldSizeTitle.Width;
                 }
 
                 // FieldSizeTitle keeps the last printed size. A row that printed nothing, such as
@@ -238,12 +238,12 @@ namespace ZalraNia.ViewModel.Reports
                 {
                     TexRect.Y = TexRect.Y + YSize;
                 }
-                else if (tmp == _lang.ReadValue("City") && setXX)
+                else if (tmp == _lang.ReadValue("City") && zipCodePrinted)
                 {
                     TexRect.Y = TexRect.Y + YSize;
                 }
 
-                else if (tmp == _lang.ReadValue("ZipCode") && !setXX)
+                else if (tmp == _lang.ReadValue("ZipCode") && !zipCodePrinted)
                 {
                     TexRect.Y = TexRect.Y + YSize;
                 }
@@ -405,8 +405,8 @@ namespace ZalraNia.ViewModel.Reports
             TextCustomerRect.Y = y;
             RectangleF TexRect = TextCustomerRect;
             bool isCity = false;
-            bool setXX = false;
-            float XX = TexRect.X;
+            bool zipCodePrinted = false;
+            float cityWidth = TexRect.X;
             float YY = TexRect.Y;
 
             long zipCodeId = 0, cityId = 0;
@@ -467,7 +467,7 @@ namespace ZalraNia.ViewModel.Reports
                         MaxWidth = (printableArea.Width / 2)
                     }.Print(g, TexRect, out _PrintingFinished);
                     txtRec.Width = FieldSizeTitle.Width;
-                    setXX = true;
+                    zipCodePrinted = true;
                 }
 
                 else if ((tmp == _lang.ReadValue("ZipCode") && tmpval != "") && isCity)
@@ -478,13 +478,13 @@ namespace ZalraNia.ViewModel.Reports
                         MaxWidth = (printableArea.Width / 2)
                     };
                     float _x = TexRect.X;
-                    TexRect.X += (XX + 1);
+                    TexRect.X += (cityWidth + 1);
                     FieldSizeTitle = zipCodeCell.Print(g, TexRect, out _PrintingFinished);
                     TexRect.X = _x;
                     txtRec.Width = FieldSizeTitle.Width;
                     isCity = false;
                 }
-                else if (tmp == _lang.ReadValue("City") && setXX && tmpval != "")
+                else if (tmp == _lang.ReadValue("City") && zipCodePrinted && tmpval != "")
                 {
                     PrintableTextCell cityCell = new PrintableTextCell(tmpval, Color.White)
                     {
@@ -496,7 +496,7 @@ namespace ZalraNia.ViewModel.Reports
                     FieldSizeTitle = cityCell.Print(g, TexRect, out _PrintingFinished);
                     TexRect.X = _x1;
                 }
-                else if (tmp == _lang.ReadValue("City") && !setXX && tmpval != "")
+                else if (tmp == _lang.ReadValue("City") && !zipCodePrinted && tmpval != "")
                 {
                     FieldSizeTitle = new PrintableTextCell(tmpval, Color.White)
                     {
@@ -504,7 +504,7 @@ namespace ZalraNia.ViewModel.Reports
                         MaxWidth = (printableArea.Width / 2)
                     }.Print(g, TexRect, out _PrintingFinished);
                     isCity = true;
-                    XX = FieldSizeTitle.Width;
+                    cityWidth = FieldSizeTitle.Width;
                 }
                 if (YSize < FieldSizeTitle.Height)
                     YSize = FieldSizeTitle.Height;
@@ -529,12 +529,12 @@ namespace ZalraNia.ViewModel.Reports
                 {
                     TexRect.Y = TexRect.Y + YSize;
                 }
-                else if (tmp == _lang.ReadValue("City") && setXX)
+                else if (tmp == _lang.ReadValue("City") && zipCodePrinted)
                 {
                     TexRect.Y = TexRect.Y + YSize;
                 }
 
-                else if (tmp == _lang.ReadValue("ZipCode") && !setXX)
+                else if (tmp == _lang.ReadValue("ZipCode") && !zipCodePrinted)
                 {
                     TexRect.Y = TexRect.Y + YSize;
                 }

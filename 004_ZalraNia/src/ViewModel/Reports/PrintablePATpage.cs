@@ -757,8 +757,8 @@ namespace ZalraNia.ViewModel.Reports
                         _Columns = 4;
                         _Pomiar = _prArea;
                         int count = 0;
-                        bool sads = false;
-                        string sads2 = "";
+                        bool hasComment = false;
+                        string commentText = "";
                         foreach (ElectricalResult sd in IQM.ElectricalResults)
                         {
                             if (sd != null && sd.Key != null && sd.Value != null)
@@ -806,12 +806,12 @@ namespace ZalraNia.ViewModel.Reports
                                 // Only results whose key is in this fixed list, in English or
                                 // Polish spellings, are printed as inspection rows. Matching is
                                 // exact, including the trailing space in "Safety Features ".
-                                var split = new string[] { "Plug", "Lead", "Case", "Mechanical", "Safety Features ", "wtffh", "Wtyk zasilający", "Przewody", "Obudowa", "Elementy mechaniczne", "Elementy bezpieczeństwa" };
+                                var inspectionElementKeys = new string[] { "Plug", "Lead", "Case", "Mechanical", "Safety Features ", "wtffh", "Wtyk zasilający", "Przewody", "Obudowa", "Elementy mechaniczne", "Elementy bezpieczeństwa" };
                                
                                 // The value is looked up under DefaultValues. If there is no
                                 // translation, whatever ReadValue returns for a missing key is
                                 // printed.
-                                if (split.Contains(_QMKey))
+                                if (inspectionElementKeys.Contains(_QMKey))
                                 {
                                     PrintEngine.DocumentElements.PrintableTextCell _TIQME =
                                         new PrintEngine.DocumentElements.PrintableTextCell(_QMKey, Color.White,
@@ -844,8 +844,8 @@ namespace ZalraNia.ViewModel.Reports
                                 }
                                 else if (_QMKey != "Status")
                                 {
-                                    sads = true;
-                                    sads2 = _QMKey;
+                                    hasComment = true;
+                                    commentText = _QMKey;
                                 }
                             }
                         }
@@ -863,7 +863,7 @@ namespace ZalraNia.ViewModel.Reports
                         // The comment row starts one row (17.5) below the last grid row. Its value
                         // cell spans the rest of the width, and both borders use the comment's
                         // measured height.
-                        if (sads)
+                        if (hasComment)
                         {
                             _Pomiar.X = 100;
                             _Pomiar.Y += 17.5f;
@@ -880,7 +880,7 @@ namespace ZalraNia.ViewModel.Reports
                             float y1 = _Pomiar.Y;
 
                             PrintEngine.DocumentElements.PrintableTextCell _TIQMV =
-                                new PrintEngine.DocumentElements.PrintableTextCell(sads2, Color.White,
+                                new PrintEngine.DocumentElements.PrintableTextCell(commentText, Color.White,
                                                                                    Color.Black)
                                 {
                                     Font = new Font("Arial", _Font10),
@@ -1057,7 +1057,7 @@ namespace ZalraNia.ViewModel.Reports
                 // Counts the result pairs printed in the power section. The RCD section keeps
                 // adding to the same counter, so the RCD parity check below includes the power
                 // results.
-                int ncount4 = 0;
+                int printedPairCount = 0;
                 if (_test != null && _test.ElectricalTests != null)
                 {
                     if (_test.ElectricalTests.Where(t => t.Type.ToLower() == "power").FirstOrDefault() != null)
@@ -1181,7 +1181,7 @@ namespace ZalraNia.ViewModel.Reports
                                         Font = new Font("Arial", _Font10),
                                         MaxWidth = printableArea.Width / _Columns - 20
                                     };
-                                ncount4++;
+                                printedPairCount++;
 
                                 _Pomiar.X = _Pomiar.X + printableArea.Width / _Columns + 20;
 
@@ -1205,7 +1205,7 @@ namespace ZalraNia.ViewModel.Reports
                         _prArea.X = printableArea.X + printableArea.Width * 0F;
                         // An odd count leaves the right-hand pair of the last row empty. Empty
                         // bordered cells are drawn there, one row above the advanced _Pomiar.Y.
-                        if (ncount4 % 2 != 0)
+                        if (printedPairCount % 2 != 0)
                         {
                             _Pomiar.Y += 17.5f;
                             _Pomiar.X = 414;
@@ -1337,7 +1337,7 @@ namespace ZalraNia.ViewModel.Reports
                                         Font = new Font("Arial", _Font10),
                                         MaxWidth = printableArea.Width / _Columns - 20
                                     };
-                                ncount4++;
+                                printedPairCount++;
 
                                 _Pomiar.X = _Pomiar.X + printableArea.Width / _Columns + 20;
 
@@ -1354,9 +1354,9 @@ namespace ZalraNia.ViewModel.Reports
                         _prArea.Y = _Yn;
                         _prArea.X = printableArea.X;
 
-                        // ncount4 also includes the power results, so the padding depends on the
+                        // printedPairCount also includes the power results, so the padding depends on the
                         // combined count of the two sections.
-                        if (ncount4 % 2 != 0)
+                        if (printedPairCount % 2 != 0)
                         {
                             _Pomiar.Y += 17.5f;
                             _Pomiar.X = 414;
@@ -2254,8 +2254,8 @@ namespace ZalraNia.ViewModel.Reports
                         _Columns = 4;
                         _Pomiar = _prArea;
                         int count2 = 0;
-                        bool sads = false;
-                        string sads2 = "";
+                        bool hasComment = false;
+                        string commentText = "";
                         foreach (ElectricalResult sd in IQM.ElectricalResults)
                         {
                             if (sd != null && sd.Key != null && sd.Value != null)
@@ -2299,12 +2299,12 @@ namespace ZalraNia.ViewModel.Reports
                                 // The five inspection element labels in the current language.
                                 // Results whose key equals one of them are not printed as rows,
                                 // and a key outside them that is not "Status" becomes the comment.
-                                string[] foreachspec = new string[5];
-                                foreachspec[0] = _lang.ReadValue("DefaultValues", "PowerPlug");
-                                foreachspec[1] = _lang.ReadValue("DefaultValues", "Wires");
-                                foreachspec[2] = _lang.ReadValue("DefaultValues", "Housing");
-                                foreachspec[3] = _lang.ReadValue("DefaultValues", "MechanicalElements");
-                                foreachspec[4] = _lang.ReadValue("DefaultValues", "SeciurityElements");
+                                string[] elementLabels = new string[5];
+                                elementLabels[0] = _lang.ReadValue("DefaultValues", "PowerPlug");
+                                elementLabels[1] = _lang.ReadValue("DefaultValues", "Wires");
+                                elementLabels[2] = _lang.ReadValue("DefaultValues", "Housing");
+                                elementLabels[3] = _lang.ReadValue("DefaultValues", "MechanicalElements");
+                                elementLabels[4] = _lang.ReadValue("DefaultValues", "SeciurityElements");
                                 if (_QMKey == "Status")
                                 {
                                     // An untranslated value falls back to the stored value, but
@@ -2322,7 +2322,7 @@ namespace ZalraNia.ViewModel.Reports
                                         for (int xVar = 0; xVar < 5; xVar++)
                                         {
                                             PrintEngine.DocumentElements.PrintableTextCell _TIQME1 =
-                                                new PrintEngine.DocumentElements.PrintableTextCell(foreachspec[xVar].ToString(), Color.White, Color.Black)
+                                                new PrintEngine.DocumentElements.PrintableTextCell(elementLabels[xVar], Color.White, Color.Black)
                                                 {
                                                     Font = new Font("Arial", _Font10),
                                                     MaxWidth = printableArea.Width / _Columns + 20
@@ -2427,10 +2427,10 @@ namespace ZalraNia.ViewModel.Reports
                                         count2++;
                                     }
                                 }
-                                else if (!foreachspec.Contains(_QMKey))
+                                else if (!elementLabels.Contains(_QMKey))
                                 {
-                                    sads = true;
-                                    sads2 = _QMKey;
+                                    hasComment = true;
+                                    commentText = _QMKey;
                                 }
                             }
                         }
@@ -2443,7 +2443,7 @@ namespace ZalraNia.ViewModel.Reports
                             _col++;
                         }
 
-                        if (sads)
+                        if (hasComment)
                         {
                             _Pomiar.X = 100;
                             _Pomiar.Y += 17.5f;
@@ -2460,7 +2460,7 @@ namespace ZalraNia.ViewModel.Reports
                             float y1 = _Pomiar.Y;
 
                             PrintEngine.DocumentElements.PrintableTextCell _TIQMV =
-                                new PrintEngine.DocumentElements.PrintableTextCell(sads2, Color.White,
+                                new PrintEngine.DocumentElements.PrintableTextCell(commentText, Color.White,
                                                                                    Color.Black)
                                 {
                                     Font = new Font("Arial", _Font10),
@@ -2622,7 +2622,7 @@ namespace ZalraNia.ViewModel.Reports
                 _prArea.X = printableArea.X;
                 _Yn = _prArea.Y;
 
-                int ncount4 = 0;
+                int printedPairCount = 0;
                 if (_test != null && _test.ElectricalTests != null)
                 {
                     if (_test.ElectricalTests.Where(t => t.Type.ToLower() == "power").FirstOrDefault() != null)
@@ -2744,7 +2744,7 @@ namespace ZalraNia.ViewModel.Reports
                                         Font = new Font("Arial", _Font10),
                                         MaxWidth = printableArea.Width / _Columns - 20
                                     };
-                                ncount4++;
+                                printedPairCount++;
 
                                 _Pomiar.X = _Pomiar.X + printableArea.Width / _Columns + 20;
 
@@ -2762,7 +2762,7 @@ namespace ZalraNia.ViewModel.Reports
                         _prArea.X = printableArea.X;
 
                         _prArea.X = printableArea.X + printableArea.Width * 0F;
-                        if (ncount4 % 2 != 0)
+                        if (printedPairCount % 2 != 0)
                         {
                             _Pomiar.Y += 17.5f;
                             _Pomiar.X = 414;
@@ -2891,7 +2891,7 @@ namespace ZalraNia.ViewModel.Reports
                                         Font = new Font("Arial", _Font10),
                                         MaxWidth = printableArea.Width / _Columns - 20
                                     };
-                                ncount4++;
+                                printedPairCount++;
 
                                 _Pomiar.X = _Pomiar.X + printableArea.Width / _Columns + 20;
 
@@ -2908,7 +2908,7 @@ namespace ZalraNia.ViewModel.Reports
                         _prArea.Y = _Yn;
                         _prArea.X = printableArea.X;
 
-                        if (ncount4 % 2 != 0)
+                        if (printedPairCount % 2 != 0)
                         {
                             _Pomiar.Y += 17.5f;
                             _Pomiar.X = 414;

@@ -610,7 +610,7 @@ namespace ZalraNia.ViewModel.Reports
         /// string, not null, once its getter or Checking has run. Before that, untouched slots are
         /// still null.
         /// </summary>
-        public virtual String[] XYZ
+        public virtual String[] SelectedColumnLabels
         {
             get { return _settings; }
         } 
@@ -655,7 +655,7 @@ namespace ZalraNia.ViewModel.Reports
                 // The "IsCheckedId" row must already exist, because the value is read straight off
                 // FirstOrDefault's result.
                 _settingsId = Boolean.Parse(_settingDB.Settings.Where(x => x.Key == "IsCheckedId").FirstOrDefault().Value.ToString());
-                // Slot 0 of XYZ belongs to Id. Each column property owns one fixed index from 0 to
+                // Slot 0 of SelectedColumnLabels belongs to Id. Each column property owns one fixed index from 0 to
                 // 16, in the same order Checking reads them.
                 if(_settingsId == true) {  _settings[0] = "Id"; }
                 if(_settingsId == false) { _settings[0] = ""; }

@@ -125,7 +125,7 @@ namespace ZalraNia.ViewModel.Reports
                 {
                     foreach (Test item in FilterResults(node))
                     {
-                        _settings = XYZ;
+                        _settings = SelectedColumnLabels;
                         var printable = new PrintablePATpage(lang, node, item, _settings);
                         printable.Customer = _customer;
                         printable.User = User;
