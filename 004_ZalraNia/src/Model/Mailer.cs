@@ -79,8 +79,7 @@ namespace ZalraNia.Model
                     message.Subject = ZalraNiaSettings.Lang.ReadValue("Notyfications", "Header");
                     message.IsBodyHtml = true;
 
-                    string body = Messenge;
-                    message.Body = body;
+                    message.Body = Messenge;
                     message.BodyEncoding = UTF8Encoding.UTF8;
                     // The logo is attached only when the pack resource resolves; a missing image
                     // still sends the mail without it.

@@ -344,7 +344,7 @@ namespace ZalraNia.ViewModel
     /// </summary>
     public class ThreadSingleton
     {
-        private MessageBoxResult id;
+        private MessageBoxResult result;
         private static volatile ThreadSingleton instance = null;
         private static readonly object _lock = new object();
 
@@ -382,16 +382,14 @@ namespace ZalraNia.ViewModel
                 {
                     // Reading through the lock gives the latest written result; before any write
                     // this is the default value of MessageBoxResult.
-                    MessageBoxResult res = MessageBoxResult.None;
-                    res = this.id;
-                    return res;
+                    return this.result;
                 }
             }
             set
             {
                 lock (_lock)
                 {
-                    this.id = value;
+                    this.result = value;
                 }
             }
         }

@@ -478,7 +478,7 @@ namespace ZalraNia.ViewModel
                     IsMenuOpened = false;
                 });
                 OnApplicationExit = new RelayCommand<object>(x => {
-                    ((Window)(App.PatMainWindow)).Close();
+                    App.PatMainWindow.Close();
                 });
                 _loadBackup = new RelayCommand<object>(x => {
                     OpenFileDialog dlg = new OpenFileDialog();
@@ -1072,7 +1072,7 @@ namespace ZalraNia.ViewModel
         /// <summary>
         /// A val5/val6 measurement file is parsed on a worker task, and the user picks which tests
         /// to import. Confirming closes the customer context, imports the chosen tests, and then
-        /// reloads the data source through kr.
+        /// reloads the data source through RefreshDataSourceAfter.
         /// </summary>
         private void ImportFromVal6(string path)
         {
@@ -1108,7 +1108,7 @@ namespace ZalraNia.ViewModel
                         // data.
                         CloseContext();
                         model.ImportSelectedTests();
-                    }).ContinueWith(kr).ContinueWith(x =>
+                    }).ContinueWith(RefreshDataSourceAfter).ContinueWith(x =>
                     {
                         busyContent.CloseModalWindow();
                     });
@@ -1127,7 +1127,7 @@ namespace ZalraNia.ViewModel
         /// Continuation for a task. The finished task is ignored and the active context is
         /// reloaded.
         /// </summary>
-        private void kr(Task o)
+        private void RefreshDataSourceAfter(Task o)
         {
             RefreshDataSource();
         }
@@ -2198,7 +2198,7 @@ namespace ZalraNia.ViewModel
             {
                 // The getter always reads the saved setting, so a value assigned through the
                 // setter is overwritten on the next read.
-                _showNavigationTree = (bool)(Settings.Default.ShowNavigatonTree);
+                _showNavigationTree = Settings.Default.ShowNavigatonTree;
                 return _showNavigationTree;
             }
             set

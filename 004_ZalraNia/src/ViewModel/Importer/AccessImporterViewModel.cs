@@ -340,8 +340,7 @@ namespace ZalraNia.ViewModel.Importer
             newDevice.Values.Add(new TreeValue() { Key = "Producer", Value = producent.ToString(), Parent = newDevice });
             newDevice.Values.Add(new TreeValue() { Key = "Description", Value = description.ToString(), Parent = newDevice });
             newDevice.Values.Add(new TreeValue() { Key = "Cycle", Value = cykl.ToString(), Parent = newDevice });
-            var protectClas = protectionClass.ToString();
-            newDevice.Values.Add(new TreeValue() { Key = "Class of protection", Value = protectClas, Parent = newDevice });
+            newDevice.Values.Add(new TreeValue() { Key = "Class of protection", Value = protectionClass.ToString(), Parent = newDevice });
 
             return newDevice;
 
@@ -1429,8 +1428,7 @@ namespace ZalraNia.ViewModel.Importer
         {
             try
             {
-                var value = row[columnName];
-                return value.ToString();
+                return row[columnName].ToString();
             }
             catch (Exception ex)
             {

@@ -148,8 +148,7 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                 }
             }
 
-            string fields = sb.ToString();
-            cmd.CommandText += fields;
+            cmd.CommandText += sb.ToString();
             
             // Pads the row with blank literals up to the fixed width, then drops the trailing
             // comma before the closing parenthesis.
