@@ -275,7 +275,7 @@ namespace ZalraNia.ViewModel
                                                 // Customer and device are captured per iteration, so
                                                 // each queued row keeps its own device.
                                                 if (generation == _loadGeneration)
-                                                SchedList.Add(new SchedGridRow() { CustomerId = Customer.ShortName, Device = device });
+                                                    SchedList.Add(new SchedGridRow() { CustomerId = Customer.ShortName, Device = device });
                                             }));
                                         }
                                     }
@@ -286,7 +286,7 @@ namespace ZalraNia.ViewModel
                                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                     {
                                         if (generation == _loadGeneration)
-                                        SchedList.Add(new SchedGridRow() { CustomerId = Customer.ShortName, Device = device });
+                                            SchedList.Add(new SchedGridRow() { CustomerId = Customer.ShortName, Device = device });
                                     }));
                                 }
                             }
