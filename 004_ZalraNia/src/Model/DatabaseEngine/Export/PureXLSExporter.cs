@@ -134,9 +134,8 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                                 cmd.Parameters.AddWithValue("@Field" + fieldCounter.ToString(), translation ?? string.Empty);
 
                                 // A date field gets an extra literal 'Time' header because data
-                                // rows split it into date and time cells; a name containing "re"
-                                // anywhere, such as ReTestDate, gets only one column.
-                                if (lr.Name.ToLower().Contains("date") && !lr.Name.ToLower().Contains("re"))
+                                // rows split it into date and time cells.
+                                if (HasTimeColumn(lr.Name))
                                 {
                                     sb.Append("'Time',");
                                     fieldCounter++;
@@ -174,6 +173,15 @@ namespace ZalraNia.Model.DatabaseEngine.Export
             // Each carriage return is only a counter character and is swapped for one ' ',
             // literal.
             return Command + emptyData.Replace("\r", "\' \',") + ");";
+        }
+
+        /// <summary>
+        /// A date field takes a date and a time column; a name containing "re" anywhere, such as
+        /// ReTestDate, takes only one.
+        /// </summary>
+        private static bool HasTimeColumn(string fieldName)
+        {
+            return fieldName.ToLower().Contains("date") && !fieldName.ToLower().Contains("re");
         }
 
         /// <summary>
@@ -318,7 +326,7 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                             if (linkedfield.IsSelected)
                             {
                                 sb.Append("'{" + fieldIndex.ToString() + "}',");
-                                if (linkedfield.Name.ToLower().Contains("date") && !linkedfield.Name.ToLower().Contains("re"))
+                                if (HasTimeColumn(linkedfield.Name))
                                 {
                                     fieldIndex++;
                                     sb.Append("'{" + fieldIndex.ToString() + "}',");
@@ -358,7 +366,7 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                                                 }
                                                 else
                                                 {
-                                                    tree_sb.Append(linkedfield.Name.ToLower().Contains("date") && !linkedfield.Name.ToLower().Contains("re") ? " , ," : " ,");
+                                                    tree_sb.Append(HasTimeColumn(linkedfield.Name) ? " , ," : " ,");
                                                 }
                                             }
                                         }
@@ -415,7 +423,7 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                                                     else
                                                     {
                                                         tests_result[test].Add(" ");
-                                                        if (linkedfield.Name.ToLower().Contains("date") && !linkedfield.Name.ToLower().Contains("re"))
+                                                        if (HasTimeColumn(linkedfield.Name))
                                                             tests_result[test].Add(" ");
                                                     }
                                                 }
