@@ -2386,46 +2386,6 @@ namespace ZalraNia.ViewModel.Reports
                                             }
                                         }
                                     }
-                                    else
-                                    {
-                                        // Other keys use their translation when there is one,
-                                        // otherwise the raw key. MaxHeight 19 keeps them on a
-                                        // single line.
-                                        var _QMKeyPL = _lang.ReadValue(_QMKey.ToString());
-                                        if(_QMKeyPL=="")
-                                        {
-                                            _QMKeyPL = _QMKey;
-                                        }
-                                        PrintEngine.DocumentElements.PrintableTextCell _TIQME =
-                                        new PrintEngine.DocumentElements.PrintableTextCell(_QMKeyPL, Color.White,
-                                                                                           Color.Black)
-                                        {
-                                            Font = new Font("Arial", _Font10),
-                                            MaxWidth = printableArea.Width / _Columns + 20,
-                                            MaxHeight = 19
-                                        };
-
-                                        Resultat = _TIQME.Print(g, _Pomiar, out bx);
-                                        g.DrawRectangle(Pens.Black, _Pomiar.X, _Pomiar.Y, 177, 17.25f);
-
-                                        PrintEngine.DocumentElements.PrintableTextCell _TIQMV =
-                                           new PrintEngine.DocumentElements.PrintableTextCell(_QMValue, Color.White,
-                                                                                              Color.Black)
-                                           {
-                                               Font = new Font("Arial", _Font10),
-                                               MaxWidth = printableArea.Width / _Columns - 20,
-                                               MaxHeight = 19
-                                           };
-                                        _Pomiar.X = _Pomiar.X + printableArea.Width / _Columns + 20;
-
-                                        prosize = _TIQMV.Print(g, _Pomiar, out bx);
-
-                                        if (_Pnheight < (Resultat.Height > prosize.Height ? Resultat.Height : prosize.Height))
-                                            _Pnheight = Resultat.Height > prosize.Height ? Resultat.Height : prosize.Height;
-                                        _col2 += 2;
-                                        g.DrawRectangle(Pens.Black, _Pomiar.X, _Pomiar.Y, 137, 17.25f);
-                                        count2++;
-                                    }
                                 }
                                 else if (!elementLabels.Contains(_QMKey))
                                 {
