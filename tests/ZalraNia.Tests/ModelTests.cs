@@ -275,6 +275,12 @@ namespace ZalraNia.Tests
                 Assert.Equal("Bob", again.ContactPersons.Single().Name);
                 Assert.Equal("Bulb", again.Templates.Single(t => t.Name == "Lamp").Values.Single().Key);
             }
+
+            // A renamed admin gets no second default account on the next start.
+            admin.Login = "boss".Encode();
+            settings.SaveChanges();
+            ZalraNiaSettings.CreateSettingsContext();
+            Assert.DoesNotContain(ZalraNiaSettings.SettingsContext.Inspectors.ToList(), i => i.Login.Decode() == "admin");
         }
 
         [Fact]

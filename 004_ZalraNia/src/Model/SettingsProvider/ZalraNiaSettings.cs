@@ -774,8 +774,8 @@ namespace ZalraNia.Model.SettingsProvider
         }
 
         /// <summary>
-        /// Makes sure an admin FullInspector exists, matched by the encoded login, and adds the
-        /// report index keys that are missing. The column visibility settings are added when they
+        /// Adds the admin FullInspector when no FullInspector exists, and adds the report index
+        /// keys that are missing. The column visibility settings are added when they
         /// are missing.
         /// </summary>
         public static void CreateSettingsContext()
@@ -794,7 +794,7 @@ namespace ZalraNia.Model.SettingsProvider
                 });
                 _settingsContext.SaveChanges();
             }
-            else if (_settingsContext.Inspectors.Where(i => i.Login == _tmpLogin).Count() < 1)
+            else if (_settingsContext.Inspectors.Where(i => i.Type == InspectorType.FullInspector).Count() < 1)
             {
                 _settingsContext.Inspectors.Add(new Inspector()
                 {
