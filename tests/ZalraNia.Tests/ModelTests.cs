@@ -219,6 +219,7 @@ namespace ZalraNia.Tests
             });
             Assert.Equal("K-1", byDate.Single().ShortName);
             Assert.Equal(2, context.SearchOnly(new SearchSettings { Phrase = "-1", IncludeId = true, IncludeName = true }).Count);
+            Assert.Equal("K-1", context.Search(new SearchSettings { Phrase = "kett", IncludeName = true }).Result.Single().ShortName);
         }
 
         [Fact]

@@ -952,9 +952,9 @@ namespace ZalraNia.Model.DatabaseEngine {
         }
 
         /// <summary>
-        /// The queries run on a second task that is not awaited, so the returned collection fills
-        /// while the caller is reading it. Results are not de-duplicated. A node that matches
-        /// several criteria appears more than once.
+        /// The queries run on a second task that is waited for, so the returned collection is
+        /// complete. Results are not de-duplicated. A node that matches several criteria appears
+        /// more than once.
         /// </summary>
         private ObservableCollection<Tree> search(SearchSettings settings) {
             if (string.IsNullOrEmpty(settings.Phrase)) settings.Phrase = string.Empty;
@@ -1042,7 +1042,7 @@ namespace ZalraNia.Model.DatabaseEngine {
                         }
                     }
                 }
-            });
+            }).Wait();
 
             return results;
         }
