@@ -162,6 +162,36 @@ namespace ZalraNia.Tests
         }
 
         [Fact]
+        public void CustomerHeaderBlockReachesBelowItsTallerColumnAndLeavesTheCustomerAsItIs()
+        {
+            // City stored before the zip code: the block prints the zip code first.
+            context.Customer.Values.Add(new TreeValue { Parent = context.Customer, Key = "City", Value = "Leeds" });
+            context.Customer.Values.Add(new TreeValue { Parent = context.Customer, Key = "Zip code", Value = "LS1" });
+            context.ApplyChanges();
+            var contractor = new Tree();
+            contractor.Values.Add(new TreeValue { Parent = contractor, Key = "Address", Value = "1 Road\nUnit 2\nBlock 3\nFloor 4\nRoom 5\nNorth\nEngland" });
+
+            Bitmap page = new Bitmap(827, 1169);
+            float height;
+            using (Graphics g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.White);
+                bool finished;
+                height = new PrintableCustomerData(ZalraNiaSettings.Lang, context.Customer, contractor, "Report")
+                    .Print(g, new RectangleF(50, 50, 727, 1069), out finished, true).Height;
+            }
+            byte[] pixels = Pixels(page);
+            int lowestDrawnRow = Enumerable.Range(0, page.Height).Last(y => Enumerable.Range(0, page.Width).Any(x => pixels[(y * page.Width + x) * 4] != 255));
+            Assert.True(50 + height > lowestDrawnRow, "block ends at " + (50 + height) + ", drawing at " + lowestDrawnRow);
+
+            // Printing changes nothing stored: the next save still goes through.
+            customerName.Value = "ZORG Inc";
+            context.ApplyChanges();
+            var reopened = ZalraNiaContext.CreateContext(DataFolder.FileOf("ACME"), false);
+            Assert.Equal("ZORG Inc", reopened.TreeValues.Single(v => v.Key == "Name").Value);
+        }
+
+        [Fact]
         public void SummaryReportPageShowsCustomerDeviceCycleAndFailedTestType()
         {
             AssertPageShows(() => new SummaryReportViewModel(context.Customer, context),

@@ -36,7 +36,7 @@ namespace ZalraNia.ViewModel.Reports
         /// <summary>
         /// Prints the report title centred on a light blue cell. Below it go the customer and
         /// contractor headers, the two value columns and a frame around each column. Returns a size
-        /// whose height is summed as described at Result.Height, with width from the title cell.
+        /// whose height reaches where the next content begins, with width from the title cell.
         /// </summary>
         public override SizeF Print(Graphics g, RectangleF printableArea, out bool PrintingFinished)
         {
@@ -69,9 +69,8 @@ namespace ZalraNia.ViewModel.Reports
             RectangleF TextCustomerContornRect = TextCustomerRect;
             TextCustomerContornRect.Y += FieldSizeTitle.Height + 3;
 
-            // Result.Height counts the header heights, then the customer rows in MInYSize, then
-            // the fixed 20. It adds the customer and contractor headers together even though they
-            // sit side by side. It does not measure the contractor column.
+            // The running sum in Result.Height is replaced at the end by the distance down to
+            // where the next content begins, below the lower of the two columns.
             Result.Height += FieldSizeTitle.Height;
 
             PrintableTextCell TextContractorCell = new PrintableTextCell(_lang.ReadValue("MainReportGrid", "ContractorLabel"), Color.LightBlue)
@@ -100,6 +99,7 @@ namespace ZalraNia.ViewModel.Reports
             float YY = TexRect.Y;
 
             long zipCodeId = 0, cityId = 0;
+            TreeValue[] customerValues = Customer.Values.ToArray();
 
             // If there is no "City" row, FirstOrDefault returns null and reading Id throws. The
             // empty catch then leaves the rows in their stored order, and the loop still copes
@@ -121,17 +121,13 @@ namespace ZalraNia.ViewModel.Reports
                     zipCodeId = Customer.Values.Where(x => x.Key.Equals("ZipCode")).FirstOrDefault().Id;
                 }
 
-                // When the zip code's Id is above the city's, the two rows swap Ids and the
-                // collection is rebuilt sorted by Id. The zip code then comes before the city, so
+                // When the zip code's Id is above the city's, the rows are printed sorted by Id
+                // with those two Ids taken as swapped. The zip code then comes before the city, so
                 // the loop below prints the postcode first and the city after it on the same line.
-                // This replaces Customer.Values on the shared Tree, so the new order outlasts this
-                // call.
+                // The customer's own values are left as they are.
                 if (zipCodeId > cityId)
                 {
-                    Customer.Values.Where(x => x.Id.Equals(zipCodeId)).FirstOrDefault().Id = cityId;
-                    Customer.Values.Where(x => x.Id.Equals(cityId)).FirstOrDefault().Id = zipCodeId;
-
-                    Customer.Values = new ObservableCollection<TreeValue>(Customer.Values.OrderBy(n => n.Id));
+                    customerValues = Customer.Values.OrderBy(n => n.Id == zipCodeId ? cityId : n.Id == cityId ? zipCodeId : n.Id).ToArray();
                 }
             }
             catch
@@ -139,7 +135,7 @@ namespace ZalraNia.ViewModel.Reports
             }
             SizeF txtRec = FieldSizeTitle;
             float MInYSize = 0;
-            foreach (var row in Customer.Values)
+            foreach (var row in customerValues)
             {
                 float YSize = 0;
                 TexRect.X = printableArea.X;
@@ -327,7 +323,7 @@ namespace ZalraNia.ViewModel.Reports
             TexRect = TextCustomerRect;
             TexRect.X = printableArea.X;
 
-            Result.Height += 20;
+            Result.Height = y - printableArea.Y;
             if ((TexRect.Y > contratorRecto.Y))
             {
                 y = TexRect.Y + 5;
@@ -410,6 +406,7 @@ namespace ZalraNia.ViewModel.Reports
             float YY = TexRect.Y;
 
             long zipCodeId = 0, cityId = 0;
+            TreeValue[] customerValues = Customer.Values.ToArray();
 
             // A missing "City" row throws on the null result, and the empty catch keeps the stored
             // order.
@@ -425,14 +422,10 @@ namespace ZalraNia.ViewModel.Reports
                     zipCodeId = Customer.Values.Where(x => x.Key.Equals("ZipCode")).FirstOrDefault().Id;
                 }
 
-                // This is the same swap as in the other overload. The rebuilt collection replaces
-                // Customer.Values, so later prints see the zip-first order.
+                // This is the same zip-first order as in the other overload, for this print only.
                 if (zipCodeId > cityId)
                 {
-                    Customer.Values.Where(x => x.Id.Equals(zipCodeId)).FirstOrDefault().Id = cityId;
-                    Customer.Values.Where(x => x.Id.Equals(cityId)).FirstOrDefault().Id = zipCodeId;
-
-                    Customer.Values = new ObservableCollection<TreeValue>(Customer.Values.OrderBy(n => n.Id));
+                    customerValues = Customer.Values.OrderBy(n => n.Id == zipCodeId ? cityId : n.Id == cityId ? zipCodeId : n.Id).ToArray();
                 }
             }
             catch
@@ -441,7 +434,7 @@ namespace ZalraNia.ViewModel.Reports
 
             SizeF txtRec = FieldSizeTitle;
             float MInYSize = 0;
-            foreach (var row in Customer.Values)
+            foreach (var row in customerValues)
             {
                 float YSize = 0;
                 TexRect.X = printableArea.X;
@@ -606,7 +599,8 @@ namespace ZalraNia.ViewModel.Reports
             TexRect = TextCustomerRect;
             TexRect.X = printableArea.X;
 
-            Result.Height = Result.Height + 20;
+            // From the top of the area, above the 37-unit shift, down to the next content.
+            Result.Height = y - printableArea.Y + 37;
             if ((TexRect.Y > contratorRecto.Y))
             {
                 y = TexRect.Y + 5;
