@@ -616,8 +616,9 @@ namespace ZalraNia.Model.DatabaseEngine.Export
                             inserter.ExecuteNonQuery();
                             parameters.Clear();
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            Logger.LogError(ex);
                         }
 
                     }
