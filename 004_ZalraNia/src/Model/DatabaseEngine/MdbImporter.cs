@@ -193,7 +193,8 @@ namespace ZalraNia.Model.DatabaseEngine {
             Tree result = new Tree() {
                 Type = TreeType.Device,
                 Name = deviceRow["NAZ_Nazwa"].ToString(),
-                ShortName = deviceRow["NAZ_NumerSeryjny"].ToString()
+                ShortName = deviceRow["NAZ_NumerSeryjny"].ToString(),
+                TemplateId = template.Id
             };
             //Evaluating and adding device values
             result.Values.Add(new TreeValue() { Key = "Id", Value = result.ShortName, Parent = result });
@@ -451,13 +452,13 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_UAC1");
             limit = GetValue(testRow, "POM_GW_UAC1");
             if (!String.IsNullOrEmpty(value)) {
-                voltageInspectionAC1.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = differentialCurrent });
+                voltageInspectionAC1.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = voltageInspectionAC1 });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                voltageInspectionAC1.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = differentialCurrent });
+                voltageInspectionAC1.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = voltageInspectionAC1 });
             }
             if (voltageInspectionAC1.ElectricalResults.Count > 1) {
-                voltageInspectionAC1.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = differentialCurrent });
+                voltageInspectionAC1.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = voltageInspectionAC1 });
                 voltageInspectionAC1.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(voltageInspectionAC1);
             }
@@ -468,13 +469,13 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_UAC2");
             limit = GetValue(testRow, "POM_GW_UAC2");
             if (!String.IsNullOrEmpty(value)) {
-                voltageInspectionAC2.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = differentialCurrent });
+                voltageInspectionAC2.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = voltageInspectionAC2 });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                voltageInspectionAC2.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = differentialCurrent });
+                voltageInspectionAC2.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = voltageInspectionAC2 });
             }
             if (voltageInspectionAC2.ElectricalResults.Count > 1) {
-                voltageInspectionAC2.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = differentialCurrent });
+                voltageInspectionAC2.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = voltageInspectionAC2 });
                 voltageInspectionAC2.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(voltageInspectionAC2);
             }
@@ -485,13 +486,13 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_VDC");
             limit = GetValue(testRow, "POM_GW_VDC");
             if (!String.IsNullOrEmpty(value)) {
-                voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = differentialCurrent });
+                voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = voltageInspectionDC });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = differentialCurrent });
+                voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = voltageInspectionDC });
             }
             if (voltageInspectionDC.ElectricalResults.Count > 1) {
-                voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_DC"), Parent = differentialCurrent });
+                voltageInspectionDC.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_DC"), Parent = voltageInspectionDC });
                 voltageInspectionDC.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(voltageInspectionDC);
             }
@@ -655,14 +656,14 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_IPADCSFC");
             limit = GetValue(testRow, "POM_GW_IPADCSFC");
             if (!String.IsNullOrEmpty(value)) {
-                templIPLADCPE.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLADC, Key = "IPL" });
+                templIPLADCPE.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLADCPE, Key = "IPL" });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                templIPLADCPE.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLADC, Key = "IPL_Max" });
+                templIPLADCPE.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLADCPE, Key = "IPL_Max" });
 
             }
             if (templIPLADCPE.ElectricalResults.Count > 1) {
-                templIPLADCPE.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPADCSFC"), Parent = templIPLADC, Key = "Mode" });
+                templIPLADCPE.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPADCSFC"), Parent = templIPLADCPE, Key = "Mode" });
                 templIPLADCPE.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(templIPLADCPE);
             }
@@ -673,14 +674,14 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_IPHACNC");
             limit = GetValue(testRow, "POM_GW_IPHACNC");
             if (!String.IsNullOrEmpty(value)) {
-                templIPLHACNC.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLADC, Key = "IPL" });
+                templIPLHACNC.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLHACNC, Key = "IPL" });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                templIPLHACNC.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLADC, Key = "IPL_Max" });
+                templIPLHACNC.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLHACNC, Key = "IPL_Max" });
 
             }
             if (templIPLHACNC.ElectricalResults.Count > 1) {
-                templIPLHACNC.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPHACNC"), Parent = templIPLADC, Key = "Mode" });
+                templIPLHACNC.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPHACNC"), Parent = templIPLHACNC, Key = "Mode" });
                 templIPLHACNC.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(templIPLHACNC);
             }
@@ -691,14 +692,14 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_IPHACSFC");
             limit = GetValue(testRow, "POM_GW_IPHACSFC");
             if (!String.IsNullOrEmpty(value)) {
-                templIPLHACSFC.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLADC, Key = "IPL" });
+                templIPLHACSFC.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLHACSFC, Key = "IPL" });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                templIPLHACSFC.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLADC, Key = "IPL_Max" });
+                templIPLHACSFC.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLHACSFC, Key = "IPL_Max" });
 
             }
             if (templIPLHACSFC.ElectricalResults.Count > 1) {
-                templIPLHACSFC.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPHACSFC"), Parent = templIPLADC, Key = "Mode" });
+                templIPLHACSFC.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPHACSFC"), Parent = templIPLHACSFC, Key = "Mode" });
                 templIPLHACSFC.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(templIPLHACSFC);
             }
@@ -709,14 +710,14 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_IPHDCNC");
             limit = GetValue(testRow, "POM_GW_IPHDCNC");
             if (!String.IsNullOrEmpty(value)) {
-                templIPLDCNC.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLADC, Key = "IPL" });
+                templIPLDCNC.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLDCNC, Key = "IPL" });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                templIPLDCNC.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLADC, Key = "IPL_Max" });
+                templIPLDCNC.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLDCNC, Key = "IPL_Max" });
 
             }
             if (templIPLDCNC.ElectricalResults.Count > 1) {
-                templIPLDCNC.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPHDCNC"), Parent = templIPLADC, Key = "Mode" });
+                templIPLDCNC.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPHDCNC"), Parent = templIPLDCNC, Key = "Mode" });
                 templIPLDCNC.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(templIPLDCNC);
             }
@@ -727,14 +728,14 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_IPHDCSFC");
             limit = GetValue(testRow, "POM_GW_IPHDCSFC");
             if (!String.IsNullOrEmpty(value)) {
-                tempIPLHDCSFC.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = templIPLADC, Key = "IPL" });
+                tempIPLHDCSFC.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = tempIPLHDCSFC, Key = "IPL" });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                tempIPLHDCSFC.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = templIPLADC, Key = "IPL_Max" });
+                tempIPLHDCSFC.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = tempIPLHDCSFC, Key = "IPL_Max" });
 
             }
             if (tempIPLHDCSFC.ElectricalResults.Count > 1) {
-                tempIPLHDCSFC.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPHDCSFC"), Parent = templIPLADC, Key = "Mode" });
+                tempIPLHDCSFC.ElectricalResults.Add(new ElectricalResult() { Value = GetTranslation("POM_MW_IPHDCSFC"), Parent = tempIPLHDCSFC, Key = "Mode" });
                 tempIPLHDCSFC.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(tempIPLHDCSFC);
             }
@@ -761,10 +762,10 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_RISO1000");
             limit = GetValue(testRow, "POM_GW_RISO1000");
             if (!String.IsNullOrEmpty(value)) {
-                tempRISO1000.ElectricalResults.Add(new ElectricalResult() { Key = "RLNS", Parent = tempRISO500, Value = value });
+                tempRISO1000.ElectricalResults.Add(new ElectricalResult() { Key = "RLNS", Parent = tempRISO1000, Value = value });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                tempRISO1000.ElectricalResults.Add(new ElectricalResult() { Key = "RLNS_Min", Parent = tempRISO500, Value = limit });
+                tempRISO1000.ElectricalResults.Add(new ElectricalResult() { Key = "RLNS_Min", Parent = tempRISO1000, Value = limit });
             }
             if (tempRISO1000.ElectricalResults.Count > 1) {
                 tempRISO1000.Evaluation = ParseEvaluation(CheckResult(value, limit));
@@ -793,10 +794,10 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_EGA");
             limit = GetValue(testRow, "POM_GW_EGA");
             if (!String.IsNullOrEmpty(value)) {
-                tempISUB.ElectricalResults.Add(new ElectricalResult() { Key = "ISUB", Parent = tempIT, Value = value });
+                tempISUB.ElectricalResults.Add(new ElectricalResult() { Key = "ISUB", Parent = tempISUB, Value = value });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                tempISUB.ElectricalResults.Add(new ElectricalResult() { Key = "ISUB_Max", Parent = tempIT, Value = limit });
+                tempISUB.ElectricalResults.Add(new ElectricalResult() { Key = "ISUB_Max", Parent = tempISUB, Value = limit });
             }
             if (tempISUB.ElectricalResults.Count > 1) {
                 tempISUB.Evaluation = ParseEvaluation(CheckResult(value, limit));
@@ -809,10 +810,10 @@ namespace ZalraNia.Model.DatabaseEngine {
             value = GetValue(testRow, "POM_MW_TWN");
             limit = GetValue(testRow, "POM_GW_TWN");
             if (!String.IsNullOrEmpty(value)) {
-                tempHighVoltage.ElectricalResults.Add(new ElectricalResult() { Key = "U", Parent = tempIT, Value = value });
+                tempHighVoltage.ElectricalResults.Add(new ElectricalResult() { Key = "U", Parent = tempHighVoltage, Value = value });
             }
             if (!String.IsNullOrEmpty(limit)) {
-                tempHighVoltage.ElectricalResults.Add(new ElectricalResult() { Key = "U_Min", Parent = tempIT, Value = limit });
+                tempHighVoltage.ElectricalResults.Add(new ElectricalResult() { Key = "U_Min", Parent = tempHighVoltage, Value = limit });
             }
             if (tempHighVoltage.ElectricalResults.Count > 1) {
                 tempHighVoltage.Evaluation = ParseEvaluation(CheckResult(value, limit));

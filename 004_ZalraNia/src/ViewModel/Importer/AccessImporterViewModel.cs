@@ -329,7 +329,7 @@ namespace ZalraNia.ViewModel.Importer
             ZalraNiaSettings.SettingsContext.Templates.Where(
                 t => t.IsDefault && t.ObjectType == ObjectType.Device).FirstOrDefault();
 
-            Tree newDevice = new Tree() { Type = TreeType.Device, Name = namz.ToString(), ShortName = numerSeryjny.ToString() };
+            Tree newDevice = new Tree() { Type = TreeType.Device, Name = namz.ToString(), ShortName = numerSeryjny.ToString(), TemplateId = deviceTemplate.Id };
             newDevice.Values.Add(new TreeValue() { Key = "Id", Value = newDevice.ShortName, Parent = newDevice });
             newDevice.Values.Add(new TreeValue() { Key = "Name", Value = newDevice.Name, Parent = newDevice });
             newDevice.Values.Add(new TreeValue() { Key = "Type", Value = typ.ToString(), Parent = newDevice });
@@ -753,11 +753,11 @@ namespace ZalraNia.ViewModel.Importer
             limit = GetValue(testRow, "POM_GW_UAC1");
             if (!string.IsNullOrEmpty(value))
             {
-                u1.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = iDelta });
+                u1.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = u1 });
             }
             if (!string.IsNullOrEmpty(limit))
             {
-                u1.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = iDelta });
+                u1.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = u1 });
             }
 
 
@@ -765,7 +765,7 @@ namespace ZalraNia.ViewModel.Importer
             {
                 // The "Type" entry is added only after the count check, so it never decides
                 // whether the test is kept.
-                u1.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = iDelta });
+                u1.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = u1 });
                 u1.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(u1);
             }
@@ -776,16 +776,16 @@ namespace ZalraNia.ViewModel.Importer
             limit = GetValue(testRow, "POM_GW_UAC2");
             if (!string.IsNullOrEmpty(value))
             {
-                u2.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = iDelta });
+                u2.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = u2 });
             }
             if (!string.IsNullOrEmpty(limit))
             {
-                u2.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = iDelta });
+                u2.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = u2 });
             }
 
             if (u2.ElectricalResults.Count > 1)
             {
-                u2.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = iDelta });
+                u2.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_AC"), Parent = u2 });
                 u2.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(u2);
             }
@@ -798,16 +798,16 @@ namespace ZalraNia.ViewModel.Importer
             limit = GetValue(testRow, "POM_GW_VDC");
             if (!string.IsNullOrEmpty(value))
             {
-                u3.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = iDelta });
+                u3.ElectricalResults.Add(new ElectricalResult() { Key = "U", Value = value, Parent = u3 });
             }
             if (!string.IsNullOrEmpty(limit))
             {
-                u3.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = iDelta });
+                u3.ElectricalResults.Add(new ElectricalResult() { Key = "Limit", Value = limit, Parent = u3 });
             }
 
             if (u3.ElectricalResults.Count > 1)
             {
-                u3.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_DC"), Parent = iDelta });
+                u3.ElectricalResults.Add(new ElectricalResult() { Key = "Type", Value = GetTranslation("U_TYPE_DC"), Parent = u3 });
                 u3.Evaluation = ParseEvaluation(CheckResult(value, limit));
                 tests.Add(u3);
             }
@@ -1039,11 +1039,11 @@ namespace ZalraNia.ViewModel.Importer
             limit = GetValue(testRow, "POM_GW_IPADCSFC");
             if (!string.IsNullOrEmpty(value))
             {
-                iPLzna.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLz, Key = "IPL" });
+                iPLzna.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLzna, Key = "IPL" });
             }
             if (!string.IsNullOrEmpty(limit))
             {
-                iPLzna.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLz, Key = "IPL_Max" });
+                iPLzna.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLzna, Key = "IPL_Max" });
             }
 
             if (iPLzna.ElectricalResults.Count > 1)
@@ -1051,7 +1051,7 @@ namespace ZalraNia.ViewModel.Importer
                 iPLzna.ElectricalResults.Add(new ElectricalResult()
                 {
                     Value = GetTranslation("POM_MW_IPADCSFC"),
-                    Parent = iPLz,
+                    Parent = iPLzna,
                     Key = "Mode"
                 });
                 iPLzna.Evaluation = ParseEvaluation(CheckResult(value, limit));
@@ -1065,11 +1065,11 @@ namespace ZalraNia.ViewModel.Importer
             limit = GetValue(testRow, "POM_GW_IPHACNC");
             if (!string.IsNullOrEmpty(value))
             {
-                iPLza.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLz, Key = "IPL" });
+                iPLza.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLza, Key = "IPL" });
             }
             if (!string.IsNullOrEmpty(limit))
             {
-                iPLza.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLz, Key = "IPL_Max" });
+                iPLza.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLza, Key = "IPL_Max" });
             }
 
             if (iPLza.ElectricalResults.Count > 1)
@@ -1077,7 +1077,7 @@ namespace ZalraNia.ViewModel.Importer
                 iPLza.ElectricalResults.Add(new ElectricalResult()
                 {
                     Value = GetTranslation("POM_MW_IPHACNC"),
-                    Parent = iPLz,
+                    Parent = iPLza,
                     Key = "Mode"
                 });
                 iPLza.Evaluation = ParseEvaluation(CheckResult(value, limit));
@@ -1091,11 +1091,11 @@ namespace ZalraNia.ViewModel.Importer
             limit = GetValue(testRow, "POM_GW_IPHACSFC");
             if (!string.IsNullOrEmpty(value))
             {
-                iPLzan.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLz, Key = "IPL" });
+                iPLzan.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLzan, Key = "IPL" });
             }
             if (!string.IsNullOrEmpty(limit))
             {
-                iPLzan.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLz, Key = "IPL_Max" });
+                iPLzan.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLzan, Key = "IPL_Max" });
             }
 
             if (iPLzan.ElectricalResults.Count > 1)
@@ -1103,7 +1103,7 @@ namespace ZalraNia.ViewModel.Importer
                 iPLzan.ElectricalResults.Add(new ElectricalResult()
                 {
                     Value = GetTranslation("POM_MW_IPHACSFC"),
-                    Parent = iPLz,
+                    Parent = iPLzan,
                     Key = "Mode"
                 });
                 iPLzan.Evaluation = ParseEvaluation(CheckResult(value, limit));
@@ -1117,11 +1117,11 @@ namespace ZalraNia.ViewModel.Importer
             limit = GetValue(testRow, "POM_GW_IPHDCNC");
             if (!string.IsNullOrEmpty(value))
             {
-                iPLzana.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLz, Key = "IPL" });
+                iPLzana.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLzana, Key = "IPL" });
             }
             if (!string.IsNullOrEmpty(limit))
             {
-                iPLzana.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLz, Key = "IPL_Max" });
+                iPLzana.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLzana, Key = "IPL_Max" });
             }
 
             if (iPLzana.ElectricalResults.Count > 1)
@@ -1129,7 +1129,7 @@ namespace ZalraNia.ViewModel.Importer
                 iPLzana.ElectricalResults.Add(new ElectricalResult()
                 {
                     Value = GetTranslation("POM_MW_IPHDCNC"),
-                    Parent = iPLz,
+                    Parent = iPLzana,
                     Key = "Mode"
                 });
                 iPLzana.Evaluation = ParseEvaluation(CheckResult(value, limit));
@@ -1143,11 +1143,11 @@ namespace ZalraNia.ViewModel.Importer
             limit = GetValue(testRow, "POM_GW_IPHDCSFC");
             if (!string.IsNullOrEmpty(value))
             {
-                iPLzanact.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLz, Key = "IPL" });
+                iPLzanact.ElectricalResults.Add(new ElectricalResult() { Value = value, Parent = iPLzanact, Key = "IPL" });
             }
             if (!string.IsNullOrEmpty(limit))
             {
-                iPLzanact.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLz, Key = "IPL_Max" });
+                iPLzanact.ElectricalResults.Add(new ElectricalResult() { Value = limit, Parent = iPLzanact, Key = "IPL_Max" });
             }
 
             if (iPLzanact.ElectricalResults.Count > 1)
@@ -1155,7 +1155,7 @@ namespace ZalraNia.ViewModel.Importer
                 iPLzanact.ElectricalResults.Add(new ElectricalResult()
                 {
                     Value = GetTranslation("POM_MW_IPHDCSFC"),
-                    Parent = iPLz,
+                    Parent = iPLzanact,
                     Key = "Mode"
                 });
                 iPLzanact.Evaluation = ParseEvaluation(CheckResult(value, limit));
@@ -1206,7 +1206,7 @@ namespace ZalraNia.ViewModel.Importer
                 RLNS.ElectricalResults.Add(new ElectricalResult()
                 {
                     Key = "RLNS",
-                    Parent = RSPE,
+                    Parent = RLNS,
                     Value = value
                 });
             }
@@ -1215,7 +1215,7 @@ namespace ZalraNia.ViewModel.Importer
                 RLNS.ElectricalResults.Add(new ElectricalResult()
                 {
                     Key = "RLNS_Min",
-                    Parent = RSPE,
+                    Parent = RLNS,
                     Value = limit
                 });
             }
@@ -1270,7 +1270,7 @@ namespace ZalraNia.ViewModel.Importer
                 ISUB.ElectricalResults.Add(new ElectricalResult()
                 {
                     Key = "ISUB",
-                    Parent = iT,
+                    Parent = ISUB,
                     Value = value,
                 });
             }
@@ -1279,7 +1279,7 @@ namespace ZalraNia.ViewModel.Importer
                 ISUB.ElectricalResults.Add(new ElectricalResult()
                 {
                     Key = "ISUB_Max",
-                    Parent = iT,
+                    Parent = ISUB,
                     Value = limit,
                 });
             }
@@ -1301,7 +1301,7 @@ namespace ZalraNia.ViewModel.Importer
                 testHv.ElectricalResults.Add(new ElectricalResult()
                 {
                     Key = "U",
-                    Parent = iT,
+                    Parent = testHv,
                     Value = value,
                 });
             }
@@ -1310,7 +1310,7 @@ namespace ZalraNia.ViewModel.Importer
                 testHv.ElectricalResults.Add(new ElectricalResult()
                 {
                     Key = "U_Min",
-                    Parent = iT,
+                    Parent = testHv,
                     Value = limit,
                 });
             }
