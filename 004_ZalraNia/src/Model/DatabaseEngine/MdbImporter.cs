@@ -257,10 +257,10 @@ namespace ZalraNia.Model.DatabaseEngine {
                 Inspector inspector = settingsContext.Inspectors.Where(i => i.Login == inspectorName).FirstOrDefault();
 
                 // An unknown inspector is saved straight away, so later tests with the same name
-                // find it. The local variable stays null, so the test that first introduces the
-                // name gets InspectorId -1.
+                // find it, and this test is linked to it.
                 if (inspector == null && !String.IsNullOrEmpty(inspectorName)) {
-                    settingsContext.Inspectors.Add(new Inspector() { Login = inspectorName, Name = inspectorName, Type = InspectorType.TesterOnlyInspector });
+                    inspector = new Inspector() { Login = inspectorName, Name = inspectorName, Type = InspectorType.TesterOnlyInspector };
+                    settingsContext.Inspectors.Add(inspector);
                     settingsContext.SaveChanges();
                 }
 
@@ -948,11 +948,11 @@ namespace ZalraNia.Model.DatabaseEngine {
         /// <summary>
         /// Looks up the element /MdbImporter/identificator in the XML from settings and returns the
         /// value of its first attribute. If the element or attribute is missing, the identificator
-        /// itself comes back. An identificator that is not a valid XPath step makes
-        /// SelectSingleNode throw.
+        /// itself comes back. The identificator is matched as an element name, not as XPath, so a
+        /// norm name with spaces is simply not found.
         /// </summary>
         private String GetTranslation(String identificator) {
-            var node = this._translations.ChildNodes[0].SelectSingleNode("/MdbImporter/" + identificator);
+            var node = this._translations.ChildNodes[0].SelectSingleNode("/MdbImporter")?[identificator];
             if (node != null && node.Attributes.Count > 0) {
                 return node.Attributes[0].Value;
             } else {
@@ -1026,10 +1026,9 @@ namespace ZalraNia.Model.DatabaseEngine {
                 return (false).ToString();
             }
 
-            // With no recognised prefix the factor stays 10 on that side. Scaling both sides by 10
-            // does not change the result of a comparison. In a mixed case such as "500kΩ" against
-            // ">1M" followed by "Ω", the comparison is 5e5 > 1e6, which is false.
-            factorRnumeric = 10;
+            // With no recognised prefix the factor is 1 on that side. In a mixed case such as
+            // "500kΩ" against ">1M" followed by "Ω", the comparison is 5e5 > 1e6, which is false.
+            factorRnumeric = 1;
             String factorR = result.Substring(result.Length - 1, 1);
             switch (factorR) {
                 case "n":
@@ -1066,11 +1065,11 @@ namespace ZalraNia.Model.DatabaseEngine {
                     break;
                 default:
                     factorR = null;
-                    factorRnumeric = 10;
+                    factorRnumeric = 1;
                     break;
             }
 
-            factorLnumeric = 10;
+            factorLnumeric = 1;
             String factorL = limit.Substring(limit.Length - 1, 1);
             switch (factorL) {
                 case "n":
@@ -1115,7 +1114,7 @@ namespace ZalraNia.Model.DatabaseEngine {
 
                 default:
                     factorL = null;
-                    factorLnumeric = 10;
+                    factorLnumeric = 1;
                     break;
             }
             Double resultNumeric;
