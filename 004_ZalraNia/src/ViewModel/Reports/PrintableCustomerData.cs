@@ -69,10 +69,6 @@ namespace ZalraNia.ViewModel.Reports
             RectangleF TextCustomerContornRect = TextCustomerRect;
             TextCustomerContornRect.Y += FieldSizeTitle.Height + 3;
 
-            // The running sum in Result.Height is replaced at the end by the distance down to
-            // where the next content begins, below the lower of the two columns.
-            Result.Height += FieldSizeTitle.Height;
-
             PrintableTextCell TextContractorCell = new PrintableTextCell(_lang.ReadValue("MainReportGrid", "ContractorLabel"), Color.LightBlue)
             {
                 Font = new Font("Arial", FontSize, FontStyle.Bold),
@@ -85,8 +81,6 @@ namespace ZalraNia.ViewModel.Reports
             // using the same rectangle moved across.
             TextCustomerRect.X = TextCustomerRect.X + TextCustomerRect.Width / 2;
             FieldSizeTitle = TextContractorCell.Print(g, TextCustomerRect, out _PrintingFinished);
-
-            Result.Height += FieldSizeTitle.Height;
 
             RectangleF TextContractorContornRect = TextCustomerRect;
             y += FieldSizeTitle.Height + 5;
@@ -134,7 +128,6 @@ namespace ZalraNia.ViewModel.Reports
             {
             }
             SizeF txtRec = FieldSizeTitle;
-            float MInYSize = 0;
             foreach (var row in customerValues)
             {
                 float YSize = 0;
@@ -206,8 +199,7 @@ namespace ZalraNia.ViewModel.Reports
                 }
 
                 // FieldSizeTitle keeps the last printed size. A row that printed nothing, such as
-                // an empty value or an unknown key, still reuses the previous height here and in
-                // MInYSize.
+                // an empty value or an unknown key, still reuses the previous height here.
                 if (YSize < FieldSizeTitle.Height)
                     YSize = FieldSizeTitle.Height;
                 // An empty bold cell with no width at the quarter mark draws nothing visible. Its
@@ -243,13 +235,8 @@ namespace ZalraNia.ViewModel.Reports
                 {
                     TexRect.Y = TexRect.Y + YSize;
                 }
-
-                // MInYSize adds every row's height, including rows that printed nothing, so it can
-                // differ from the actual distance TexRect.Y moved.
-                MInYSize += FieldSizeTitle.Height;
             }
 
-            Result.Height += MInYSize;
             float YSize1 = 0;
 
             // TexRect has the full printable width, so each box is half the area wide. An 800-wide
@@ -381,8 +368,6 @@ namespace ZalraNia.ViewModel.Reports
             RectangleF TextCustomerContornRect = TextCustomerRect;
             TextCustomerContornRect.Y = TextCustomerContornRect.Y + FieldSizeTitle.Height + 3;
 
-            Result.Height = Result.Height + FieldSizeTitle.Height;
-
             PrintableTextCell TextContractorCell = new PrintableTextCell(_lang.ReadValue("MainReportGrid", "ContractorLabel"), Color.LightBlue)
             {
                 Font = new Font("Arial", FontSize, FontStyle.Bold),
@@ -392,7 +377,6 @@ namespace ZalraNia.ViewModel.Reports
             };
             TextCustomerRect.X = TextCustomerRect.X + TextCustomerRect.Width / 2;
             FieldSizeTitle = TextContractorCell.Print(g, TextCustomerRect, out _PrintingFinished);
-            Result.Height = Result.Height + FieldSizeTitle.Height;
 
             RectangleF TextContractorContornRect = TextCustomerRect;
             y = y + FieldSizeTitle.Height + 5;
@@ -433,7 +417,6 @@ namespace ZalraNia.ViewModel.Reports
             }
 
             SizeF txtRec = FieldSizeTitle;
-            float MInYSize = 0;
             foreach (var row in customerValues)
             {
                 float YSize = 0;
@@ -531,11 +514,8 @@ namespace ZalraNia.ViewModel.Reports
                 {
                     TexRect.Y = TexRect.Y + YSize;
                 }
-
-                MInYSize += FieldSizeTitle.Height;
             }
 
-            Result.Height += MInYSize;
             float YSize1 = 0;
             float ContractorRectWidth = TexRect.Width / 2; ;
 
